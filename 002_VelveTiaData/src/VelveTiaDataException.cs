@@ -1,0 +1,12 @@
+namespace VelveTia.Data
+{
+    using System;
+
+    [Serializable]
+    public class VelveTiaDataException : ApplicationException
+    {
+        public VelveTiaDataException(string msg) : base(msg)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelveTia.FrameWork.Result
+{
+    public class NoData
+    {
+        public NoData()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * Declares an internal class WMIHelper that has no members.
+ */
+namespace VelveTia.FrameWork.WMI
+{
+    class WMIHelper
+    {
+    }
+}
