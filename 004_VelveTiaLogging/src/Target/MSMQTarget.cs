@@ -180,7 +180,7 @@ namespace VelveTia.Logging.Target
                         //清除缓存
                         this.RemoveCache();
                     }
-                    Tool.Monitor.SetCount(this);
+                    Monitor.SetCount(this);
                 }
 
             }

@@ -295,7 +295,7 @@ namespace VelveTia.Logging.Target
             this._Name = string.IsNullOrEmpty(name) ? "File" : name;
             this._IsLog = isLog.ToLower() == "false" ? false : true;
             this._IsAsyn = isAsyn.ToLower() == "true" ? true : false;
-            this._TargetType = "File";
+            this._TargetType = targetType;
             this._Layout = layout;
             this._Encode = string.IsNullOrEmpty(encode) ? Encoding.Default.WebName : encode;
 

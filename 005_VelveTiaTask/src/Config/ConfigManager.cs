@@ -30,7 +30,7 @@ namespace VelveTia.Task.Config
                 fileName = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                 if (fileName != null)
                 {
-                    fileName = Path.ChangeExtension(fileName, ".VelveTia.Logging");
+                    fileName = Path.ChangeExtension(fileName, ".VelveTia.Task");
 
                     if (File.Exists(fileName))
                     {

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Threading;
+using VelveTia.Logging;
+using VelveTia.Task;
+
+namespace VelveTia.Example
+{
+    /// <summary>
+    /// 示例：按配置启动日志和任务
+    /// </summary>
+    public class Program
+    {
+        private static int tickCount;
+
+        /// <summary>
+        /// LoopTask调用的方法
+        /// </summary>
+        public static void Tick()
+        {
+            Interlocked.Increment(ref tickCount);
+        }
+
+        public static void Main()
+        {
+            LoggerGlobal.GlobalInit();
+            LoggerFactory.GetLogger("Example").Info("example started");
+            string[] lines = File.ReadAllLines("logs/example.log");
+            Console.WriteLine("logged: " + lines[lines.Length - 1]);
+
+            TaskGlobal.InitTask();
+            Thread.Sleep(1000);
+            TaskGlobal.StopAll();
+            Console.WriteLine("task Tick ran " + tickCount + " times");
+        }
+    }
+}

@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Builds every project, starts the servers the tests talk to, and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+dotnet build VelveTia.sln -c Release -nologo -v q
+
+export MONO_IOMAP=all
+runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+cd tests/bin/Release/net48
+set +e
+mono "$runner" VelveTia.Tests.dll -parallel none | tee /tmp/velvetia-xunit.log
+rc=${PIPESTATUS[0]}
+set -e
+grep -Eo 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' /tmp/velvetia-xunit.log | tail -1 |
+  awk -F'[:,] *' '{ printf "%d passed, %d failed, %d skipped\n", $2 - $4 - $6 - $8, $4 + $6, $8 }'
+exit $rc
