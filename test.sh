@@ -5,6 +5,10 @@ cd "$(dirname "$0")"
 
 dotnet build VelveTia.sln -c Release -nologo -v q
 
+# servers the tests talk to, on 127.0.0.1
+redis-cli -p 6379 ping > /dev/null 2>&1 || redis-server --port 6379 --daemonize yes > /dev/null
+pgrep -x memcached > /dev/null || memcached -u root -d -l 127.0.0.1 -p 11211
+
 export MONO_IOMAP=all
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/bin/Release/net48

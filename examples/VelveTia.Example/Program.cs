@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Xml;
+using VelveTia.Caching;
+using VelveTia.Caching.Config;
 using VelveTia.Logging;
 using VelveTia.Task;
 
@@ -32,6 +35,12 @@ namespace VelveTia.Example
             Thread.Sleep(1000);
             TaskGlobal.StopAll();
             Console.WriteLine("task Tick ran " + tickCount + " times");
+
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<VelveTia.Caching><Caches><cache name=\"Local\" type=\"runtime\" /></Caches></VelveTia.Caching>");
+            ICache cache = new XmlCachingConfig(doc.DocumentElement).CachePool["local"];
+            cache.Set("greeting", "hello from the cache");
+            Console.WriteLine("cached: " + cache.Get<string>("greeting"));
         }
     }
 }
