@@ -127,14 +127,14 @@ namespace VelveTia.Task.Task
                         }
                         if (end < begin)
                         {
-                            for (var j = end; j <= min; j = j + step)
+                            for (var j = begin; j <= min; j = j + step)
                             {
                                 if (!inputArray.Contains(j))
                                 {
                                     inputArray.Add(j);
                                 }
                             }
-                            for (var j = start; j <= begin; j = j + step)
+                            for (var j = start; j <= end; j = j + step)
                             {
                                 if (!inputArray.Contains(j))
                                 {
