@@ -8,6 +8,12 @@ dotnet build VelveTia.sln -c Release -nologo -v q
 # servers the tests talk to, on 127.0.0.1
 redis-cli -p 6379 ping > /dev/null 2>&1 || redis-server --port 6379 --daemonize yes > /dev/null
 pgrep -x memcached > /dev/null || memcached -u root -d -l 127.0.0.1 -p 11211
+if ! mysqladmin ping > /dev/null 2>&1; then
+  mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
+  (mysqld_safe --user=mysql > /dev/null 2>&1 &)
+  for i in $(seq 1 60); do mysqladmin ping > /dev/null 2>&1 && break; sleep 1; done
+fi
+mysql -e "CREATE DATABASE IF NOT EXISTS velvetia; CREATE USER IF NOT EXISTS 'velvetia'@'127.0.0.1' IDENTIFIED BY 'velvetia'; GRANT ALL ON velvetia.* TO 'velvetia'@'127.0.0.1';"
 
 export MONO_IOMAP=all
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

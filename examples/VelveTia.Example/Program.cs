@@ -4,6 +4,7 @@ using System.Threading;
 using System.Xml;
 using VelveTia.Caching;
 using VelveTia.Caching.Config;
+using VelveTia.Data;
 using VelveTia.Logging;
 using VelveTia.Task;
 
@@ -41,6 +42,8 @@ namespace VelveTia.Example
             ICache cache = new XmlCachingConfig(doc.DocumentElement).CachePool["local"];
             cache.Set("greeting", "hello from the cache");
             Console.WriteLine("cached: " + cache.Get<string>("greeting"));
+
+            Console.WriteLine("sql: " + VelveTia.Data.MSSql.SqlBuilder.From("Users").Where<int>("Age", MatchType.GreaterThan, 18).Take(10).GetSql());
         }
     }
 }
