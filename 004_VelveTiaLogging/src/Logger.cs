@@ -452,7 +452,7 @@ namespace VelveTia.Logging
         {
             try
             {
-                if (this.IsLog && ConfigManager.CurrentConfig.GlobalConfig.IsLog)
+                if (this.IsLog && loggerLevel.IsLog && ConfigManager.CurrentConfig.GlobalConfig.IsLog)
                 {
                     string logLayout = string.IsNullOrEmpty(loggerLevel.Layout) ? this.Layout : loggerLevel.Layout;
                     string strObject = Unity.BuildObjectInfo(obj);
@@ -543,8 +543,18 @@ namespace VelveTia.Logging
                         //2;添加此级别相关信息
                         sblevel = new LoggerLevel(levelNode, allTargetList);
                         TargetHelper.AddTarget(sblevel.TargetList, this.TargetList);//Logger级别添加目标
-                        //3;加入列表中；
-                        if (this.LoggerLevelList.ContainsKey(level))
+                        //3;加入列表中；All级别服务于它开启的每个未单独配置的级别
+                        if (level == LogLevel.All)
+                        {
+                            foreach (string eachLevel in LogLevel.levels)
+                            {
+                                if (!this.LoggerLevelList.ContainsKey(eachLevel))
+                                {
+                                    this.LoggerLevelList.Add(eachLevel, sblevel);
+                                }
+                            }
+                        }
+                        else if (this.LoggerLevelList.ContainsKey(level))
                         {
                             this.LoggerLevelList[level] = sblevel;
                         }

@@ -155,6 +155,12 @@ namespace VelveTia.Logging
             InnerLogger.Info("[MonitorData] [EventLogCount=" + Monitor.EventLogCount.ToString() + "]");
             InnerLogger.Info("[MonitorData] [TraceLogCount=" + Monitor.TraceLogCount.ToString() + "]");
 
+            //计数器在清空前交出剩余的统计数据
+            foreach (Counter.Counter counter in ConfigManager.CurrentConfig.CounterPool.Values)
+            {
+                counter.StrongHandDealCountInfo();
+            }
+
             ConfigManager.CurrentConfig.UnLoadLogPoolConfig();
             
 

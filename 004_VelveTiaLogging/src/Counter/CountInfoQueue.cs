@@ -60,7 +60,7 @@ namespace VelveTia.Logging.Counter
         {
             try
             {
-                Queue.Enqueue(item);
+                lock (_LockObj) { Queue.Enqueue(item); }
                 phore.Release();
             }
             catch (Exception ex)
@@ -81,7 +81,7 @@ namespace VelveTia.Logging.Counter
             try
             {
                 phore.WaitOne();
-                return Queue.Dequeue();
+                lock (_LockObj) { return Queue.Dequeue(); }
             }
             catch (Exception ex)
             {

@@ -68,7 +68,7 @@ namespace VelveTia.Logging.Queue
 
             try
             {
-                Queue.Enqueue(item);
+                lock (_LockObj) { Queue.Enqueue(item); }
                 phore.Release();
             }
             catch (Exception ex)
@@ -89,7 +89,7 @@ namespace VelveTia.Logging.Queue
             try
             {
                 phore.WaitOne();
-                return Queue.Dequeue();
+                lock (_LockObj) { return Queue.Dequeue(); }
             }
             catch (Exception ex)
             {

@@ -99,7 +99,15 @@ namespace VelveTia.Logging.Target
         /// </summary>
         public void StrongWriteCache()
         {
-
+            lock (this.LockObj)
+            {
+                //如果缓存不为空 则发送缓存内容
+                if (this.CacheString.Length > 0)
+                {
+                    this.PostLog(this.CacheString.ToString());
+                    this.RemoveCache();
+                }
+            }
         }
 
         /// <summary>

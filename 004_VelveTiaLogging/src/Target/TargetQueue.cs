@@ -76,7 +76,7 @@ namespace VelveTia.Logging.Target
         {
             try
             {
-                Queue.Enqueue(item);
+                lock (_LockObj) { Queue.Enqueue(item); }
                 phore.Release();
             }
             catch (Exception ex)
@@ -102,7 +102,7 @@ namespace VelveTia.Logging.Target
             try
             {
                 phore.WaitOne();
-                return Queue.Dequeue();
+                lock (_LockObj) { return Queue.Dequeue(); }
             }
             catch (ThreadAbortException)
             { }

@@ -224,6 +224,16 @@ namespace VelveTia.Logging.Target
         /// </summary>
         public void StrongWriteCache()
         {
+            lock (this.LockObj)
+            {
+                //如果缓存不为空 则发送缓存内容
+                if (this.CacheString.Length > 0)
+                {
+                    byte[] msg = this.BodyEncoding.GetBytes(this.CacheString.ToString());
+                    this.TargetWriter.SendTo(msg, msg.Length, SocketFlags.None, this.RemotePoint);
+                    this.RemoveCache();
+                }
+            }
         }
 
         #endregion
