@@ -14,6 +14,19 @@ if ! mysqladmin ping > /dev/null 2>&1; then
   for i in $(seq 1 60); do mysqladmin ping > /dev/null 2>&1 && break; sleep 1; done
 fi
 mysql -e "CREATE DATABASE IF NOT EXISTS velvetia; CREATE USER IF NOT EXISTS 'velvetia'@'127.0.0.1' IDENTIFIED BY 'velvetia'; GRANT ALL ON velvetia.* TO 'velvetia'@'127.0.0.1';"
+if ! rabbitmqctl status > /dev/null 2>&1; then
+  rabbitmq-server -detached > /dev/null 2>&1
+  for i in $(seq 1 60); do rabbitmqctl status > /dev/null 2>&1 && break; sleep 2; done
+fi
+# SMTP on port 25: aiosmtpd writes each mail under $VELVETIA_MAILDIR/new
+export VELVETIA_MAILDIR=/tmp/velvetia-mail-$$
+pkill -f "aiosmtpd -n -l 127.0.0.1:25" || true
+(/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$VELVETIA_MAILDIR" > /dev/null 2>&1 &)
+for i in $(seq 1 30); do [ -d "$VELVETIA_MAILDIR/new" ] && break; sleep 1; done
+
+# Windows event log and MSMQ: Mono's file-backed event log and its RabbitMQ messaging provider
+export MONO_EVENTLOG_TYPE=local:/tmp/velvetia-eventlog
+export MONO_MESSAGING_PROVIDER=rabbitmq
 
 export MONO_IOMAP=all
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

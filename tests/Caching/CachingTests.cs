@@ -64,23 +64,26 @@ namespace VelveTia.Tests.Caching
         [Fact]
         public void RunTimeCacheRefreshesThroughUpdateCallback()
         {
-            RunTimeCache cache = (RunTimeCache)Cache("runtime");
-            string key = "refresh" + Guid.NewGuid().ToString("N");
-            ManualResetEvent called = new ManualResetEvent(false);
-            CacheItemUpdateCallback callback = (string k, CacheItemUpdateReason reason, out object item, out CacheDependency dependency, out DateTime absolute, out TimeSpan sliding) =>
+            // A program of its own, so that the runtime cache holds no items of other tests.
+            object seen = Isolated.Run(Isolated.NewProgram(), () =>
             {
-                item = "refreshed";
-                dependency = null;
-                absolute = DateTime.Now.AddMinutes(1);
-                sliding = System.Web.Caching.Cache.NoSlidingExpiration;
-                called.Set();
-            };
+                RunTimeCache cache = (RunTimeCache)Cache("runtime");
+                ManualResetEvent called = new ManualResetEvent(false);
+                CacheItemUpdateCallback callback = (string k, CacheItemUpdateReason reason, out object item, out CacheDependency dependency, out DateTime absolute, out TimeSpan sliding) =>
+                {
+                    item = "refreshed";
+                    dependency = null;
+                    absolute = DateTime.Now.AddMinutes(1);
+                    sliding = System.Web.Caching.Cache.NoSlidingExpiration;
+                    called.Set();
+                };
+                cache.Set("refresh", "first", 1, callback);
+                bool refreshed = called.WaitOne(TimeSpan.FromSeconds(110));
+                Thread.Sleep(200);
+                Isolated.Result(refreshed + ":" + cache.Get<string>("refresh"));
+            });
 
-            Assert.True(cache.Set(key, "first", 1, callback));
-
-            Assert.True(called.WaitOne(TimeSpan.FromSeconds(110)));
-            Thread.Sleep(200);
-            Assert.Equal("refreshed", cache.Get<string>(key));
+            Assert.Equal("True:refreshed", seen);
         }
 
         public class Item
