@@ -24,6 +24,11 @@ pkill -f "aiosmtpd -n -l 127.0.0.1:25" || true
 (/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$VELVETIA_MAILDIR" > /dev/null 2>&1 &)
 for i in $(seq 1 30); do [ -d "$VELVETIA_MAILDIR/new" ] && break; sleep 1; done
 
+# FTP on port 2121 with the login velvetia/velvetia
+mkdir -p /tmp/velvetia-ftp
+pgrep -f "pyftpdlib -i 127.0.0.1 -p 2121" > /dev/null || (/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -d /tmp/velvetia-ftp -u velvetia -P velvetia > /dev/null 2>&1 &)
+for i in $(seq 1 30); do (echo > /dev/tcp/127.0.0.1/2121) 2> /dev/null && break; sleep 1; done
+
 # Windows event log and MSMQ: Mono's file-backed event log and its RabbitMQ messaging provider
 export MONO_EVENTLOG_TYPE=local:/tmp/velvetia-eventlog
 export MONO_MESSAGING_PROVIDER=rabbitmq

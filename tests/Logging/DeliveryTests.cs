@@ -17,7 +17,7 @@ namespace VelveTia.Tests.Logging
     /// </summary>
     public class DeliveryTests
     {
-        private static string Mail(string subject)
+        public static string Mail(string subject)
         {
             string dir = Path.Combine(Environment.GetEnvironmentVariable("VELVETIA_MAILDIR"), "new");
             for (int i = 0; i < 50; i++)

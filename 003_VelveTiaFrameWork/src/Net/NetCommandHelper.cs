@@ -74,8 +74,8 @@ namespace VelveTia.FrameWork.Net
                 //状态码赋值-连接成功
                 ftpStatus = response.StatusCode;
 
-                //如果状态码是打开服务器的端口
-                if (ftpStatus == FtpStatusCode.OpeningData)
+                //如果状态码是打开服务器的端口（被动模式下数据连接已打开时为125）
+                if (ftpStatus == FtpStatusCode.OpeningData || ftpStatus == FtpStatusCode.DataAlreadyOpen)
                 {
                     //则连接成功
                     IsConnort = true;

@@ -157,6 +157,9 @@ namespace VelveTia.FrameWork.Security
                 _EncryptTransformer.Key = _Key;
 
                 ICryptoTransform cryptoTransform = _EncryptTransformer.GetCryptoServiceProvider();
+                //未指定Key和Iv时使用生成的Key和Iv，以便解密
+                _Key = _EncryptTransformer.Key;
+                _Iv = _EncryptTransformer.IV;
 
                 //取得一个空的内存流
                 MemoryStream ms = new MemoryStream();
@@ -261,6 +264,9 @@ namespace VelveTia.FrameWork.Security
                 _EncryptTransformer.Key = this._Key;
 
                 ICryptoTransform cryptoTransform = _EncryptTransformer.GetCryptoServiceProvider();
+                //未指定Key和Iv时使用生成的Key和Iv，以便解密
+                _Key = _EncryptTransformer.Key;
+                _Iv = _EncryptTransformer.IV;
 
                 int length;
                 CryptoStream encStream = new CryptoStream(SOutput, cryptoTransform, CryptoStreamMode.Write);
