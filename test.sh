@@ -29,6 +29,14 @@ mkdir -p /tmp/velvetia-ftp
 pgrep -f "pyftpdlib -i 127.0.0.1 -p 2121" > /dev/null || (/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -d /tmp/velvetia-ftp -u velvetia -P velvetia > /dev/null 2>&1 &)
 for i in $(seq 1 30); do (echo > /dev/tcp/127.0.0.1/2121) 2> /dev/null && break; sleep 1; done
 
+# a display for WinForms
+pgrep -x Xvfb > /dev/null || (Xvfb :99 > /dev/null 2>&1 &)
+export DISPLAY=:99
+
+# the Windows API stand-ins (kernel32, user32, rpcrt4) that Mono loads for the DllImport calls
+bash stubs/native/build.sh
+export LD_LIBRARY_PATH="$PWD/stubs/native/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+
 # Windows event log and MSMQ: Mono's file-backed event log and its RabbitMQ messaging provider
 export MONO_EVENTLOG_TYPE=local:/tmp/velvetia-eventlog
 export MONO_MESSAGING_PROVIDER=rabbitmq
