@@ -42,6 +42,13 @@ export MONO_EVENTLOG_TYPE=local:/tmp/velvetia-eventlog
 export MONO_MESSAGING_PROVIDER=rabbitmq
 
 export MONO_IOMAP=all
+
+# the web example with the test pages of tests/web-pages, on http://127.0.0.1:8080/
+export VELVETIA_SITE=/tmp/velvetia-site
+rm -rf "$VELVETIA_SITE" && mkdir -p "$VELVETIA_SITE"
+cp examples/web/web.config examples/web/Global.asax examples/web/Default.aspx tests/web-pages/* "$VELVETIA_SITE/"
+bash examples/web/run.sh "$VELVETIA_SITE"
+
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/bin/Release/net48
 set +e
