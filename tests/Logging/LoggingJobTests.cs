@@ -91,9 +91,9 @@ namespace VelveTia.Tests.Logging
                 File("info") + File("warn") + File("own", "layout=\"own:{message}\"") + File("off", "islog=\"false\"") + File("all"),
                 "<Logger name=\"App\" Layout=\"logger:{message}:{who}\">"
                 + "<Level level=\"Info\" targets=\"info,own,off\" Layout=\"level:{message}|{shortdate}\" />"
-                + "<Level level=\"Warn\" targets=\"warn\" /><Level level=\"Error\" targets=\"warn\" IsLog=\"false\" /></Logger>"
+                + "<Level level=\"Warn\" targets=\"warn,info\" /><Level level=\"Error\" targets=\"warn\" IsLog=\"false\" /></Logger>"
                 + "<Logger name=\"Quiet\" IsLog=\"false\"><Level level=\"Info\" targets=\"info\" /></Logger>"
-                + "<Logger name=\"Every\"><Level level=\"All\" targets=\"all\" /></Logger>",
+                + "<Logger name=\"Every\"><Level level=\"All\" targets=\"all,own\" /></Logger>",
                 "<Variable><var name=\"who\" value=\"me\" /></Variable>"));
 
             Isolated.Run(dir, () =>
@@ -118,7 +118,9 @@ namespace VelveTia.Tests.Logging
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             Assert.Contains("level:i1|" + today, Read(dir, "info.log"));
             Assert.Contains("level:i2|" + today, Read(dir, "info.log"));
-            Assert.Contains("own:i1", Read(dir, "own.log"));
+            Assert.Contains("logger:w1", Read(dir, "info.log"));
+            Assert.Contains("level:i1|" + today, Read(dir, "own.log"));
+            Assert.Contains("own:t1", Read(dir, "own.log"));
             Assert.Equal("", Read(dir, "off.log"));
             string warn = Read(dir, "warn.log");
             Assert.StartsWith("logger:w1" + Environment.NewLine + "GUID:[", warn);

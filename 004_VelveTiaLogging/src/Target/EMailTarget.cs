@@ -274,8 +274,7 @@ namespace VelveTia.Logging.Target
                 string logContent = "";
                 lock (this.LockObj)
                 {
-                    this.Layout = string.IsNullOrEmpty(this.Layout) ? layout : this.Layout; //当this.Layout为空的时候取Logger传过来的Layout
-                    if (this.CheckLogCache(logValue, out logContent))//拿到Layout处理后的日志  判断是否强制写入  如果为true 那么强制写入所有日志
+                    if (this.CheckLogCache(logValue, layout, out logContent))//拿到Layout处理后的日志  判断是否强制写入  如果为true 那么强制写入所有日志
                     {
                         if (this.CacheString.Length > 0)//如果缓存不为空 则换成异步写入内容
                         {

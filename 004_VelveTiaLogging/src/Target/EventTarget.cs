@@ -165,16 +165,12 @@ namespace VelveTia.Logging.Target
             {
                 lock (LockObj)
                 {
-                    // The first non-empty layout, whether configured or passed in, is kept for all
-                    // later calls; the layout argument is ignored once Layout is set.
-                    Layout = string.IsNullOrEmpty(Layout) ? layout : Layout;
-
                     string outMessage;//输出原始的日志
 
                     // CheckLogCache decides whether to write now. When it returns true, any
                     // accumulated CacheString replaces the single outMessage so cached entries go
                     // out as one event entry, and the cache is then cleared.
-                    if (CheckLogCache(logValue, out outMessage))
+                    if (CheckLogCache(logValue, layout, out outMessage))
                     {
                         if (CacheString.Length > 0)
                         {

@@ -167,11 +167,9 @@ namespace VelveTia.Logging.Target
 
             lock (this.LockObj)
             {
-                this.Layout = (string.IsNullOrEmpty(this.Layout)) ? layout : this.Layout;
-
                 //判断当前数据是否写入缓存，并进行回收事项
                 string text;
-                if (this.CheckLogCache(logValue, out text))
+                if (this.CheckLogCache(logValue, layout, out text))
                 {
                     //在这里进行数据输出
                     if (this.CacheString.Length > 0)

@@ -311,12 +311,14 @@ namespace VelveTia.Logging.Target
         /// 检查记录是否强制写入日志
         /// </summary>
         /// <param name="logValue">日志记录</param>
+        /// <param name="layout">Logger传过来的Layout（级别的，否则Logger的），为空时用目标自身的Layout</param>
         /// <param name="logContent">处理后的日志内容(Layout)</param>
         /// <returns>true:强制写入所有日志  false:未满足强制要求，继续缓存</returns>
-        protected bool CheckLogCache(string logValue, out string logContent)
+        protected bool CheckLogCache(string logValue, string layout, out string logContent)
         {
-            logContent = LayoutParser.CompileLayout(this.Layout);
-            logContent = string.IsNullOrEmpty(this.Layout) ? logValue : logContent.Replace("{message}", logValue);
+            layout = string.IsNullOrEmpty(layout) ? this.Layout : layout;
+            logContent = LayoutParser.CompileLayout(layout);
+            logContent = string.IsNullOrEmpty(layout) ? logValue : logContent.Replace("{message}", logValue);
             bool isMustWrite = true;
             if (this.LimitLogSize > 0 || LimitLogCount > 0 || LimitLogTimeTick > 0)//当缓存限制为0时，表示无限制
             {

@@ -46,8 +46,7 @@ namespace VelveTia.Logging.Target
                 lock (LockObj)
                 {
                     string returnMsg;
-                    Layout = String.IsNullOrEmpty(Layout) ? layout : this.Layout;
-                    if (CheckLogCache(logValue, out returnMsg))
+                    if (CheckLogCache(logValue, layout, out returnMsg))
                     {
                         if (CacheString.Length > 0)
                         {
