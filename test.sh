@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 dotnet build VelveTia.sln -c Release -nologo -v q
 
 # servers the tests talk to, on 127.0.0.1
-redis-cli -p 6379 ping > /dev/null 2>&1 || redis-server --port 6379 --daemonize yes > /dev/null
+redis-cli -p 6379 ping > /dev/null 2>&1 || redis-server --port 6379 --dir /tmp --daemonize yes > /dev/null
 pgrep -x memcached > /dev/null || memcached -u root -d -l 127.0.0.1 -p 11211
 if ! mysqladmin ping > /dev/null 2>&1; then
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
