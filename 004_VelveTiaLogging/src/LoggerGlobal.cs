@@ -59,12 +59,7 @@ namespace VelveTia.Logging
                     TargetQueue_File = new TargetQueue("file");
                     TargetQueue_EMail = new TargetQueue("email");
 
-                    if (ConfigManager.CurrentConfig.GlobalConfig.IsAsyn)
-                    {
-                        TargetQueue_Default.LoopDealTargetQueue();
-                        TargetQueue_File.LoopDealTargetQueue();
-                        TargetQueue_EMail.LoopDealTargetQueue();
-                    }
+                    StartTargetQueues();
 
                     IsGlobalInit = true;
                     InnerLogger.Info("AppDomain Start: CurrentDomain:" + AppDomain.CurrentDomain.Id);
@@ -73,6 +68,19 @@ namespace VelveTia.Logging
                 {
                     InnerLogger.Warn("VelveTia.Logging已执行GlobalInit，不允许重复初始化");
                 }
+            }
+        }
+
+        /// <summary>
+        /// 异步配置时启动各目标队列的处理线程（初始化时，及配置重新加载后）
+        /// </summary>
+        internal static void StartTargetQueues()
+        {
+            if (ConfigManager.CurrentConfig.GlobalConfig.IsAsyn)
+            {
+                TargetQueue_Default.LoopDealTargetQueue();
+                TargetQueue_File.LoopDealTargetQueue();
+                TargetQueue_EMail.LoopDealTargetQueue();
             }
         }
 
@@ -155,11 +163,12 @@ namespace VelveTia.Logging
             InnerLogger.Info("[MonitorData] [EventLogCount=" + Monitor.EventLogCount.ToString() + "]");
             InnerLogger.Info("[MonitorData] [TraceLogCount=" + Monitor.TraceLogCount.ToString() + "]");
 
-            //计数器在清空前交出剩余的统计数据
+            //计数器和队列在清空前交出剩余的数据
             foreach (Counter.Counter counter in ConfigManager.CurrentConfig.CounterPool.Values)
             {
                 counter.StrongHandDealCountInfo();
             }
+            Queue.QueueFactory.StrongHandDealQueueInfo(null, EventArgs.Empty);
 
             ConfigManager.CurrentConfig.UnLoadLogPoolConfig();
             

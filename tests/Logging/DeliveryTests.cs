@@ -92,8 +92,8 @@ namespace VelveTia.Tests.Logging
         {
             string id = Guid.NewGuid().ToString("N");
             string dir = Program("VelveTia.Logging.config", Config("",
-                "<target name=\"text\" type=\"msmq\" path=\".\\private$\\velvetia-text\" issendstring=\"true\" layout=\"msmq:{message}\" />"
-                + "<target name=\"object\" type=\"msmq\" path=\".\\private$\\velvetia-object\" />",
+                "<target name=\"text\" type=\"msmq\" path=\".\\private$\\velvetia-text-" + id + "\" issendstring=\"true\" layout=\"msmq:{message}\" />"
+                + "<target name=\"object\" type=\"msmq\" path=\".\\private$\\velvetia-object-" + id + "\" />",
                 "<Logger name=\"App\"><Level level=\"Info\" targets=\"text\" /><Level level=\"Warn\" targets=\"object\" /></Logger>"));
 
             Isolated.Run(dir, () =>
@@ -101,16 +101,20 @@ namespace VelveTia.Tests.Logging
                 LoggerGlobal.GlobalInit();
                 Logger app = LoggerFactory.GetLogger("App");
                 app.Info(Isolated.Data<string>("id"));
+                app.Info("second " + Isolated.Data<string>("id"));
                 app.Warn(LogConvert.ParseSimpleEx(new InvalidOperationException("queued boom")), Isolated.Data<string>("id"));
+                app.Warn(LogConvert.ParseSimpleEx(new InvalidOperationException("second boom")), Isolated.Data<string>("id"));
             }, "id", id);
 
-            MessageQueue text = new MessageQueue(".\\private$\\velvetia-text") { Formatter = new XmlMessageFormatter(new[] { typeof(string) }) };
+            MessageQueue text = new MessageQueue(".\\private$\\velvetia-text-" + id) { Formatter = new XmlMessageFormatter(new[] { typeof(string) }) };
             Assert.Equal("msmq:" + id, text.Receive(TimeSpan.FromSeconds(5)).Body);
-            MessageQueue objects = new MessageQueue(".\\private$\\velvetia-object") { Formatter = new XmlMessageFormatter(new[] { typeof(MSMQProxEntity) }) };
+            Assert.Equal("msmq:second " + id, text.Receive(TimeSpan.FromSeconds(5)).Body);
+            MessageQueue objects = new MessageQueue(".\\private$\\velvetia-object-" + id) { Formatter = new XmlMessageFormatter(new[] { typeof(MSMQProxEntity) }) };
             MSMQProxEntity entity = (MSMQProxEntity)objects.Receive(TimeSpan.FromSeconds(5)).Body;
             Assert.Equal(id, entity.CustomerInfo);
             Assert.False(string.IsNullOrEmpty(entity.HostIP));
             Assert.Equal("queued boom", ((SimpleExEntity)entity.MessageObject).ExceptionMessage);
+            Assert.Equal("second boom", ((SimpleExEntity)((MSMQProxEntity)objects.Receive(TimeSpan.FromSeconds(5)).Body).MessageObject).ExceptionMessage);
         }
     }
 }

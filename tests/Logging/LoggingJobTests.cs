@@ -119,7 +119,7 @@ namespace VelveTia.Tests.Logging
             Assert.Contains("level:i1|" + today, Read(dir, "info.log"));
             Assert.Contains("level:i2|" + today, Read(dir, "info.log"));
             Assert.Contains("logger:w1", Read(dir, "info.log"));
-            Assert.Contains("level:i1|" + today, Read(dir, "own.log"));
+            Assert.Contains("own:i1", Read(dir, "own.log"));
             Assert.Contains("own:t1", Read(dir, "own.log"));
             Assert.Equal("", Read(dir, "off.log"));
             string warn = Read(dir, "warn.log");
@@ -326,28 +326,31 @@ namespace VelveTia.Tests.Logging
             Assert.EndsWith("|entry299", lines[lines.Length - 1]);
         }
 
-        [Fact]
-        public void AutoReloadFollowsTheChangedConfigFile()
+        [Theory]
+        [InlineData("false")]
+        [InlineData("true")]
+        public void AutoReloadFollowsTheChangedConfigFile(string asyn)
         {
-            string config = Config("AutoReload=\"true\"", File("first"), "<Logger name=\"App\"><Level level=\"Info\" targets=\"first\" /></Logger>").Replace("AutoReload=\"false\" ", "");
+            string config = Config("AutoReload=\"true\" IsAsyn=\"" + asyn + "\"", File("first", "isasyn=\"true\""), "<Logger name=\"App\"><Level level=\"Info\" targets=\"first\" /></Logger>").Replace("AutoReload=\"false\" ", "");
             string dir = Program("VelveTia.Logging.config", config);
 
-            Isolated.Run(dir, () =>
+            object written = Isolated.Run(dir, () =>
             {
                 LoggerGlobal.GlobalInit();
                 LoggerFactory.GetLogger("App").Info("before");
                 string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelveTia.Logging.config");
-                System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("targets=\"first\"", "targets=\"second\"").Replace("<Targets>", "<Targets>" + File("second").Replace("$DIR", AppDomain.CurrentDomain.BaseDirectory)));
+                System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("targets=\"first\"", "targets=\"second\"").Replace("<Targets>", "<Targets>" + File("second", "isasyn=\"true\"").Replace("$DIR", AppDomain.CurrentDomain.BaseDirectory)));
                 for (int i = 0; i < 100 && !System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "second.log")); i++)
                 {
                     Thread.Sleep(100);
                     LoggerFactory.GetLogger("App").Info("after");
                 }
+                Isolated.Result(Read(AppDomain.CurrentDomain.BaseDirectory, "second.log"));
             });
 
             Assert.Contains("before", Read(dir, "first.log"));
             Assert.DoesNotContain("after", Read(dir, "first.log"));
-            Assert.Contains("after", Read(dir, "second.log"));
+            Assert.Contains("after", (string)written);
         }
 
         [Fact]
@@ -373,10 +376,15 @@ namespace VelveTia.Tests.Logging
                     Thread.Sleep(1000);
                 }
                 lock (seen) Isolated.Result(string.Join(",", seen) + "|" + made.CollectPeriod);
+                // more than the counter's thread takes before unload: the rest is handed over then
+                for (int i = 0; i < 90000; i++)
+                {
+                    made.AddCount("x", 1);
+                }
             });
 
             Assert.Equal("a=5,b=1|3", saved);
-            Assert.Equal("x=4", Read(dir, "unload.txt"));
+            Assert.Equal("x=90004", Read(dir, "unload.txt"));
         }
 
         [Fact]
@@ -398,9 +406,20 @@ namespace VelveTia.Tests.Logging
                 }));
                 done.WaitOne(5000);
                 Isolated.Result(result);
+                // more than the queue's thread takes before unload: the rest is handed over then
+                for (int i = 0; i < 40; i++)
+                {
+                    QueueFactory.GetQueue("jobs").Enqueue(new MessageInfo("late", i, "", message =>
+                    {
+                        Thread.Sleep(20);
+                        System.IO.File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "late.txt"), message.Body + ",");
+                        return true;
+                    }));
+                }
             }, "caller", 0);
 
             Assert.Equal("m7sTrue", seen);
+            Assert.Equal(40, Read(dir, "late.txt").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Length);
         }
 
         [Fact]

@@ -142,6 +142,7 @@ namespace VelveTia.Logging.Config
 
             LoggerGlobal.GlobalStop();
             _CurrentConfig = GetCurrentLogPool();
+            LoggerGlobal.StartTargetQueues();
         }
 
         #endregion

@@ -168,13 +168,20 @@ namespace VelveTia.Logging.Counter
         {
             if (OnSaveCountInfo == null) { return; }
 
+            //放入一个空对象，处理线程取走它时，此前入队的统计数据都已处理完（否则它手中的一项会在清空统计集后才加入）
+            m_CountInfoQueue.Enqueue(null);
+            while (m_CountInfoQueue.ClientCount > 0)
+            {
+                Thread.Sleep(10);
+            }
+
             //当前线程的唯一性
             lock (LockDealWithQueue)
             {
                 //故意强制处理队列中的对象
                 if (m_CountInfoQueue.ClientCount > 0)
                 {
-                    for (int i = 0; i < m_CountInfoQueue.ClientCount; i++)
+                    for (int i = 0, count = m_CountInfoQueue.ClientCount; i < count; i++)
                     {
                         CountInfo countInfo = m_CountInfoQueue.Dequeue();
                         //处理统计数据为集

@@ -96,13 +96,20 @@ namespace VelveTia.Logging.Queue
         /// </summary>
         internal void StrongHandDealCountInfo()
         {
+            //放入一个空消息，处理线程取走它时，此前入队的消息都已执行完回调
+            m_MessageQueue.Enqueue(new MessageInfo(null, null, null, null));
+            while (m_MessageQueue.ClientCount > 0)
+            {
+                Thread.Sleep(10);
+            }
+
             //当前线程的唯一性
             lock (LockDealWithQueue)
             {
                 //故意强制处理队列中的对象
                 if (m_MessageQueue.ClientCount > 0)
                 {
-                    for (int i = 0; i < m_MessageQueue.ClientCount; i++)
+                    for (int i = 0, count = m_MessageQueue.ClientCount; i < count; i++)
                     {
                         MessageInfo message = m_MessageQueue.Dequeue();
                         //执行消息的回调

@@ -174,8 +174,7 @@ namespace VelveTia.Logging.Target
                             logContent = this.CacheString.ToString();
                         }
                         //把协议包发送出去
-                        this.Message.Body = logContent;
-                        this.TargetWriter.Send(this.Message, Guid.NewGuid().ToString());
+                        this.TargetWriter.Send(new Message(logContent, this.Message.Formatter), Guid.NewGuid().ToString());
                         //清除缓存
                         this.RemoveCache();
                     }
@@ -196,8 +195,7 @@ namespace VelveTia.Logging.Target
                 lock (this.LockObj)
                 {
                     this.Message.Formatter = new XmlMessageFormatter(new Type[] { typeof(MSMQProxEntity) });
-                    this.Message.Body = logValue;
-                    this.TargetWriter.Send(this.Message, Guid.NewGuid().ToString());
+                    this.TargetWriter.Send(new Message(logValue, this.Message.Formatter), Guid.NewGuid().ToString());
                 }
             }
         }
@@ -212,9 +210,8 @@ namespace VelveTia.Logging.Target
 
                 if (this.CacheString.Length > 0)//如果缓存不为空 则换成异步写入内容
                 {
-                    this.Message.Body = this.CacheString.ToString();
                     //把协议包发送出去
-                    this.TargetWriter.Send(this.Message);
+                    this.TargetWriter.Send(new Message(this.CacheString.ToString(), this.Message.Formatter));
                     //清除缓存
                     this.RemoveCache();
                 }

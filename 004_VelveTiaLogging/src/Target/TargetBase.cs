@@ -311,12 +311,12 @@ namespace VelveTia.Logging.Target
         /// 检查记录是否强制写入日志
         /// </summary>
         /// <param name="logValue">日志记录</param>
-        /// <param name="layout">Logger传过来的Layout（级别的，否则Logger的），为空时用目标自身的Layout</param>
+        /// <param name="layout">Logger传过来的Layout（级别的，否则Logger的），目标自身的Layout为空时才用它</param>
         /// <param name="logContent">处理后的日志内容(Layout)</param>
         /// <returns>true:强制写入所有日志  false:未满足强制要求，继续缓存</returns>
         protected bool CheckLogCache(string logValue, string layout, out string logContent)
         {
-            layout = string.IsNullOrEmpty(layout) ? this.Layout : layout;
+            layout = string.IsNullOrEmpty(this.Layout) ? layout : this.Layout; //当this.Layout为空的时候取Logger传过来的Layout
             logContent = LayoutParser.CompileLayout(layout);
             logContent = string.IsNullOrEmpty(layout) ? logValue : logContent.Replace("{message}", logValue);
             bool isMustWrite = true;
