@@ -20,8 +20,8 @@ if ! rabbitmqctl status > /dev/null 2>&1; then
 fi
 # SMTP on port 25: aiosmtpd writes each mail under $VELVETIA_MAILDIR/new
 export VELVETIA_MAILDIR=/tmp/velvetia-mail-$$
-pkill -f "aiosmtpd -n -l 127.0.0.1:25" || true
-(/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$VELVETIA_MAILDIR" > /dev/null 2>&1 &)
+[ -f /tmp/velvetia-smtp.pid ] && kill "$(cat /tmp/velvetia-smtp.pid)" 2> /dev/null && sleep 1 || true
+(/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$VELVETIA_MAILDIR" > /dev/null 2>&1 & echo $! > /tmp/velvetia-smtp.pid)
 for i in $(seq 1 30); do [ -d "$VELVETIA_MAILDIR/new" ] && break; sleep 1; done
 
 # FTP on port 2121 with the login velvetia/velvetia

@@ -10,8 +10,8 @@ dotnet build "$here/../../004_VelveTiaLogging/VelveTia.Logging.csproj" -c Releas
 mkdir -p "$site/bin"
 cp "$here"/../../00[34]_*/bin/Release/net48/VelveTia.*.dll "$site/bin/"
 
-pkill -f "fastcgi-mono-server4.exe" || true
-(cd "$site" && nohup fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 > /tmp/velvetia-fastcgi.log 2>&1 &)
+[ -f /tmp/velvetia-fastcgi.pid ] && kill "$(cat /tmp/velvetia-fastcgi.pid)" 2> /dev/null && sleep 1 || true
+(cd "$site" && { nohup fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 > /tmp/velvetia-fastcgi.log 2>&1 & echo $! > /tmp/velvetia-fastcgi.pid; })
 cat > /tmp/velvetia-nginx.conf <<CONF
 daemon on;
 pid /tmp/velvetia-nginx.pid;

@@ -41,12 +41,39 @@ static char *key_value(char *line, const char *key)
     return trim(eq + 1);
 }
 
+/* Copies the key names of [section] into ret, each ending in '\0' and the list in one more '\0'. */
+static int key_names(FILE *f, const char *section, char *ret, int size)
+{
+    char line[LINE_MAX_LEN];
+    int in_section = 0, len = 0;
+    while (f != NULL && fgets(line, sizeof line, f))
+    {
+        char *text = trim(line), *eq = strchr(text, '=');
+        if (text[0] == '[') { in_section = is_section(text, section); continue; }
+        if (!in_section || eq == NULL) continue;
+        *eq = '\0';
+        text = trim(text);
+        if (len + (int)strlen(text) + 2 > size) break;
+        strcpy(ret + len, text);
+        len += (int)strlen(text) + 1;
+    }
+    if (size > 0) ret[len] = '\0';
+    return len;
+}
+
+/* Reads key's value from [section], else def; a null key gives the section's key names. */
 int GetPrivateProfileString(const char *section, const char *key, const char *def, char *ret, int size, const char *file)
 {
     char line[LINE_MAX_LEN];
     const char *value = def ? def : "";
     int in_section = 0;
     FILE *f = fopen(file, "r");
+    if (key == NULL)
+    {
+        int len = key_names(f, section, ret, size);
+        if (f != NULL) fclose(f);
+        return len;
+    }
     if (f != NULL)
     {
         while (fgets(line, sizeof line, f))
@@ -61,7 +88,7 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
     return (int)strlen(ret);
 }
 
-/* Writes key=val under [section], making the file and the section when missing; a null val deletes the key. */
+/* Writes key=val under [section], making the file and the section when missing; a null val deletes the key, a null key the whole section. */
 int WritePrivateProfileString(const char *section, const char *key, const char *val, const char *file)
 {
     char line[LINE_MAX_LEN], copy[LINE_MAX_LEN];
@@ -69,7 +96,7 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
     size_t out_len = 0;
     FILE *mem = open_memstream(&out, &out_len);
     FILE *f = fopen(file, "r");
-    int in_section = 0, seen_section = 0, done = 0;
+    int in_section = 0, seen_section = 0, done = key == NULL;
     if (f != NULL)
     {
         while (fgets(line, sizeof line, f))
@@ -89,6 +116,7 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
                 done = 1;
                 continue;
             }
+            if (key == NULL && in_section) continue;
             fputs(line, mem);
             if (line[strlen(line) - 1] != '\n') fputc('\n', mem);
         }

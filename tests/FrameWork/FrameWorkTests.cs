@@ -276,6 +276,7 @@ namespace VelveTia.Tests.FrameWork
                         HttpListenerContext context = listener.GetContext();
                         agents.Add(context.Request.UserAgent ?? "");
                         byte[] page = Encoding.UTF8.GetBytes("<ul><li>一</li>\n<li> 二 </li></ul><a href=\"/x\">X</a><a href=\"/y\">Y</a>");
+                        context.Response.ContentLength64 = page.Length;
                         context.Response.OutputStream.Write(page, 0, page.Length);
                         context.Response.Close();
                     }
@@ -286,7 +287,11 @@ namespace VelveTia.Tests.FrameWork
             try
             {
                 html = WebSpiderHelper.GetPageHtml("http://127.0.0.1:" + port + "/");
-                Assert.Equal(html, WebSpiderHelper.GetPageHtml("http://127.0.0.1:" + port + "/", "utf-8", true));
+                // four in a row: each call gives its connection back
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal(html, WebSpiderHelper.GetPageHtml("http://127.0.0.1:" + port + "/", "utf-8", true));
+                }
             }
             finally
             {

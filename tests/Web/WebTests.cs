@@ -99,7 +99,11 @@ namespace VelveTia.Tests.Web
             string html = "<html><head><title>VelveTia 标题</title></head><body>page</body></html>\n";
             Assert.Equal(html, PageHelper.GetPageHtml(Site + "Title.html"));
             Assert.Equal(html, PageHelper.GetPageHtml(Site + "Title.html", "utf-8"));
-            Assert.Equal(html, PageHelper.GetPageHtml(Site + "Title.html", "utf-8", true));
+            // four in a row: each call gives its connection back
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(html, PageHelper.GetPageHtml(Site + "Title.html", "utf-8", true));
+            }
             byte[] file;
             Assert.True(PageHelper.GetNetFile(Site + "Title.html", out file));
             Assert.Equal(Encoding.UTF8.GetBytes(html), file);

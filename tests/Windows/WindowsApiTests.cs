@@ -32,6 +32,10 @@ namespace VelveTia.Tests.Windows
             Assert.Equal("", INIConfig.GetINI("Db", "Port", file));
 
             Assert.Equal("[Db]\nHost=localhost\n[App]\nName=Back end\n", File.ReadAllText(file));
+            // a null key: the section's key names (the first, through a StringBuilder), and deleting the whole section
+            Assert.Equal("Host", INIConfig.GetINI("Db", null, file));
+            Assert.True(INIConfig.DeleteINI("Db", null, file));
+            Assert.Equal("[App]\nName=Back end\n", File.ReadAllText(file));
             Assert.Throws<ApplicationException>(() => INIConfig.GetINI("Db", "Host"));
         }
 

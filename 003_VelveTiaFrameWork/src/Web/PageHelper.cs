@@ -179,6 +179,8 @@ namespace VelveTia.FrameWork.Web
             Encoding enc = Encoding.GetEncoding(encoding);
             StreamReader sr = new StreamReader(stream, enc);
             string retString = sr.ReadToEnd();
+            sr.Close();
+            resp.Close();
             return retString;
         }
 

@@ -46,6 +46,8 @@ namespace VelveTia.FrameWork.Web
             Encoding detectEncoding = Encoding.GetEncoding(encoding);
             StreamReader sr = new StreamReader(oStream, detectEncoding);
             string webPageHtml = sr.ReadToEnd();
+            sr.Close();
+            Res.Close();
             return webPageHtml;
         }
 
