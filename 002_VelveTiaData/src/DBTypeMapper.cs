@@ -60,13 +60,13 @@ namespace VelveTia.Data
         }
 
         /// <summary>
-        /// 字段名加上[]，避免与SQL关键字冲突（t0.Name转换为t0.[Name]）
+        /// 字段名加上[]，避免与SQL关键字冲突（t0.Name转换为t0.[Name]）；表达式（如SUM(Amount)）保持原样
         /// </summary>
         internal static string ConvertSysKeyword(string field)
         {
             int dot = field.LastIndexOf('.');
             string column = field.Substring(dot + 1);
-            if (column.StartsWith("[") || column == "*")
+            if (column.StartsWith("[") || column == "*" || field.Contains("("))
             {
                 return field;
             }

@@ -62,12 +62,17 @@ namespace VelveTia.Tests.Data
         [Fact]
         public void CountSumMaxAndMin()
         {
-            Add("Ann", 30); Add("Bo", 20); Add("Cy", 40);
+            Add("Ann", 30); Add("Bo", 20, false); Add("Cy", 40);
 
             Assert.Equal(2, new ObjectQuery<Person>(db).Where(p => p.Age > 25).Count());
             Assert.Equal(90, Convert.ToInt32(new ObjectQuery<Person>(db).SelectSum(p => p.Age)));
             Assert.Equal(40, Convert.ToInt32(new ObjectQuery<Person>(db).SelectMax(p => p.Age)));
             Assert.Equal(20, Convert.ToInt32(new ObjectQuery<Person>(db).SelectMin(p => p.Age)));
+
+            ISqlBuilder<Person> grouped = VelveTia.Data.MSSql.SqlBuilder<Person>.From("Person")
+                .Select("Active, SUM(Age) AS Total").GroupBy("Active").Having<int>("SUM(Age)", MatchType.GreaterThan, 25);
+            Assert.EndsWith("GROUP BY Active HAVING SUM(Age) > @p0", grouped.GetSql());
+            Assert.Equal(new[] { "True:70" }, db.SelectDataTable(grouped).Rows.Cast<DataRow>().Select(r => r["Active"] + ":" + r["Total"]));
         }
 
         [Fact]

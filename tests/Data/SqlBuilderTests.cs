@@ -62,6 +62,8 @@ namespace VelveTia.Tests.Data
             Assert.Contains("SELECT SUM(Age) FROM", MySqlBuilder.From("Person").SelectSum("Age").GetSql());
             Assert.Contains("SELECT MAX(Age) FROM", VelveTia.Data.MySql.SqlBuilder<Person>.From("Person").SelectMax(p => p.Age).GetSql());
             Assert.Contains("SELECT MIN(Age) FROM", MySqlBuilder.From("Person").SelectMin("Age").GetSql());
+            Assert.Contains("WHERE t0.Age IN (?p_IN_0_0, ?p_IN_0_1) \";" + NL + "SET ?p_IN_0_0 = 3; SET ?p_IN_0_1 = 4; ",
+                VelveTia.Data.MySql.SqlBuilder<Person>.From("Person").Where(p => p.Age, MatchType.In, 3, 4).GetSql());
         }
 
         [Fact]

@@ -788,7 +788,7 @@ namespace VelveTia.Data.MySql
         /// <returns>返回 ISqlBuilder<T></returns>
         public ISqlBuilder<T> Where(Expression<Func<T, object>> express, MatchType matchType = MatchType.Equal, params object[] fieldValues)
         {
-           QueryMatch(SqlBuilderHelper.CreateQueryMatch<T>(MergeType.And, express, matchType, fieldValues));
+           QueryMatch(SqlBuilderHelper.CreateQueryMatch<T>(MergeType.Where, express, matchType, fieldValues));
 
             return this;
         }
