@@ -177,9 +177,10 @@ namespace VelveTia.Tests.FrameWork
             given.DecryptStream(new MemoryStream(encrypted.ToArray()), decrypted);
             Assert.Equal(data, decrypted.ToArray());
 
-            algorithm.GenerateKey();
-            Cryptography wrong = new Cryptography { CryptoType = type, Key = algorithm.Key, Iv = algorithm.IV };
-            Assert.Throws<ApplicationException>(() => wrong.Decrypt(cipher));
+            Cryptography right = new Cryptography { CryptoType = type, Key = Enumerable.Range(1, algorithm.Key.Length).Select(i => (byte)i).ToArray(), Iv = new byte[algorithm.IV.Length] };
+            right.Encrypt("秘密 text");
+            Cryptography wrong = new Cryptography { CryptoType = type, Key = Enumerable.Range(101, algorithm.Key.Length).Select(i => (byte)i).ToArray(), Iv = new byte[algorithm.IV.Length] };
+            Assert.Throws<ApplicationException>(() => wrong.Decrypt(right.Encrypted));
         }
 
         [Fact]

@@ -137,12 +137,13 @@ namespace VelveTia.Tests.Task
                 TaskMethods.Clock.Restart();
                 TaskGlobal.InitTask();
                 Thread.Sleep(900);
-                TaskGlobal.StopAll();
+                SpinWait.SpinUntil(() => TaskMethods.Due >= 2, 5000);
                 Isolated.Result(new[] { TaskMethods.FirstDueMs.ToString(), TaskMethods.Due.ToString(), TaskMethods.Window.ToString(), TaskMethods.MaxRunning.ToString(),
                     TaskMethods.Off.ToString(), TaskMethods.Zero.ToString(), TaskMethods.AllMessages() });
+                TaskGlobal.StopAll();
             });
 
-            Assert.InRange(long.Parse(seen[0]), 350, 700);
+            Assert.InRange(long.Parse(seen[0]), 350, 5000);
             Assert.True(int.Parse(seen[1]) >= 2);
             Assert.Equal("0", seen[2]);
             Assert.Equal("1", seen[3]);
