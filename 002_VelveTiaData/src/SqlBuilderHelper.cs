@@ -87,6 +87,10 @@ namespace VelveTia.Data
             }
             else
             {
+                if ((matchType != MatchType.In) && (matchType != MatchType.NotIn))
+                {
+                    throw new ApplicationException("SqlBuilder发生异常，在执行CreateQueryMatch操作时当FieldValue输入多个时，只支持MatchType.In和MatchType.NotIn类型");
+                }
                 string[] fieldValuesIn = new string[fieldValuesCount];
                 string longString = "";
                 for (int i = 0; i < fieldValues.Count<T>(); i++)
@@ -204,6 +208,10 @@ namespace VelveTia.Data
             }
             else
             {
+                if ((matchType != MatchType.In) && (matchType != MatchType.NotIn))
+                {
+                    throw new ApplicationException("SqlBuilder发生异常，在执行CreateQueryMatch操作时当FieldValue输入多个时，只支持MatchType.In和MatchType.NotIn类型");
+                }
                 string[] fieldValuesIn = new string[fieldValues.Count<object>()];
                 string longString = "";
                 for (int i = 0; i < fieldValuesIn.Count<string>(); i++)

@@ -39,8 +39,8 @@ namespace VelveTia.Tests.Data
             Assert.Equal("PREPARE prod FROM \"" + NL
                 + "SELECT t0.[Id], t0.[Name] FROM Person AS t0 " + NL
                 + "LEFT JOIN Role AS t1 ON t0.[RoleId] = t1.Id AND t1.[Kind] = ?p_t1_0 " + NL
-                + "WHERE t0.[Age] >= ?p0 AND t0.[Name] = ?p1 OR t0.[Id] = t0.[Friends]  LIMIT 5 " + NL
-                + "ORDER BY Name ASC  \";" + NL
+                + "WHERE t0.[Age] >= ?p0 AND t0.[Name] = ?p1 OR t0.[Id] = t0.[Friends] " + NL
+                + "ORDER BY Name ASC   LIMIT 5 \";" + NL
                 + "SET ?p_t1_0 = 'admin'; SET ?p0 = 18; SET ?p1 = 'O''Neil'; " + NL
                 + "EXECUTE prod USING ?p_t1_0, ?p0, ?p1" + NL
                 + "DEALLOCATE PREPARE prod;", sql);
@@ -57,8 +57,11 @@ namespace VelveTia.Tests.Data
             Assert.Contains("INSERT Person (Name, Age)" + NL + " VALUES(?p_insert_0, ?p_insert_1)\";" + NL + " SELECT @@IDENTITY AS [IDENTITY]; " + NL
                 + "SET ?p_insert_0 = 'Ann';SET ?p_insert_1 = 30;",
                 MySqlBuilder.From("Person").Insert().AddInsert<string>("Name", "Ann").AddInsert<int>("Age", 30).WithIdentity().GetSql());
-            Assert.Contains("SELECT COUNT(1) FROM Person AS t0  LIMIT 10, 5 " + NL + "GROUP BY Age \";",
-                MySqlBuilder.From("Person").SelectCount().GroupBy("Age").Skip(10).Take(5).GetSql());
+            Assert.Contains("SELECT COUNT(1) FROM Person AS t0 " + NL + "GROUP BY Age " + NL + "HAVING COUNT(1) > ?p_having0 AND [Age] < ?p_having1 " + NL
+                + "ORDER BY Age ASC   LIMIT 10, 5 \";" + NL + "SET ?p_having0 = 1; SET ?p_having1 = 60; " + NL + "EXECUTE prod USING ?p_having0, ?p_having1",
+                MySqlBuilder.From("Person").SelectCount().GroupBy("Age").Having<int>("COUNT(1)", MatchType.GreaterThan, 1).And<int>("Age", MatchType.LessThan, 60)
+                    .OrderBy("Age").Skip(10).Take(5).GetSql());
+            Assert.Contains("DELETE FROM Person " + NL + "WHERE 1 = 0 \";", MySqlBuilder.From("Person").Delete().Where<int>("Id", MatchType.In, new int[0]).GetSql());
             Assert.Contains("SELECT SUM(Age) FROM", MySqlBuilder.From("Person").SelectSum("Age").GetSql());
             Assert.Contains("SELECT MAX(Age) FROM", VelveTia.Data.MySql.SqlBuilder<Person>.From("Person").SelectMax(p => p.Age).GetSql());
             Assert.Contains("SELECT MIN(Age) FROM", MySqlBuilder.From("Person").SelectMin("Age").GetSql());
@@ -90,8 +93,8 @@ namespace VelveTia.Tests.Data
             Assert.Equal("@p0=18:Int32 @p1=O'Neil:String", Parameters(command));
             Assert.Equal("SELECT TOP 3 * FROM Person AS t0", MsSqlBuilder.From("Person").Take(3).RemoveWithNoLock().GetSql());
             Assert.Equal("SELECT * FROM Person AS t0 WITH(NOLOCK) ORDER BY (SELECT NULL) OFFSET 4 ROWS", MsSqlBuilder.From("Person").Skip(4).GetSql());
-            Assert.Equal("SELECT COUNT(1) FROM Person AS t0 WITH(NOLOCK) GROUP BY Age HAVING [Age] > @p0",
-                MsSqlBuilder.From("Person").SelectCount().GroupBy("Age").Having<int>("Age", MatchType.GreaterThan, 3).GetSql());
+            Assert.Equal("SELECT COUNT(1) FROM Person AS t0 WITH(NOLOCK) GROUP BY Age HAVING [Age] > @p0 AND [Age] < @p1",
+                MsSqlBuilder.From("Person").SelectCount().GroupBy("Age").Having<int>("Age", MatchType.GreaterThan, 3).And<int>("Age", MatchType.LessThan, 9).GetSql());
         }
 
         [Fact]

@@ -92,14 +92,14 @@ namespace VelveTia.Data.MySql
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行And操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string paraType, MatchType matchType, MergeType mergeType, params string[] fieldValues)");
                     }
-                    _QueryMatchList.Add(new QueryMatchInfo(fieldLeft, paraType, matchType, mergeType, fieldValues));
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(new QueryMatchInfo(fieldLeft, paraType, matchType, mergeType, fieldValues));
                     break;
                 case MergeType.Or:
                     if (_LastMergeType == MergeType.Null)
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行Or操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string paraType, MatchType matchType, MergeType mergeType, params string[] fieldValues)");
                     }
-                    _QueryMatchList.Add(new QueryMatchInfo(fieldLeft, paraType, matchType, mergeType, fieldValues));
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(new QueryMatchInfo(fieldLeft, paraType, matchType, mergeType, fieldValues));
                     break;
                 case MergeType.Having:
                     if (_HavingMatchList.Count > 0)
@@ -111,7 +111,8 @@ namespace VelveTia.Data.MySql
                 default:
                     throw new SqlBuilderException("SqlBuilder发生异常，指定的MergerType无效，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string paraType, MatchType matchType, MergeType mergeType, params string[] fieldValues)");
             }
-            _LastMergeType = mergeType;
+            //And/Or跟随前面的Where或Having
+            _LastMergeType = mergeType == MergeType.And || mergeType == MergeType.Or ? _LastMergeType : mergeType;
         }
         internal void QueryMatch(string fieldLeft, string fieldRight, MatchType matchType, MergeType mergeType)
         {
@@ -129,14 +130,14 @@ namespace VelveTia.Data.MySql
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行And操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
                     }
-                    _QueryMatchList.Add(new QueryMatchInfo(fieldLeft, fieldRight, matchType, mergeType));
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(new QueryMatchInfo(fieldLeft, fieldRight, matchType, mergeType));
                     break;
                 case MergeType.Or:
                     if (_LastMergeType == MergeType.Null)
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行And操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
                     }
-                    _QueryMatchList.Add(new QueryMatchInfo(fieldLeft, fieldRight, matchType, mergeType));
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(new QueryMatchInfo(fieldLeft, fieldRight, matchType, mergeType));
                     break;
                 case MergeType.Having:
                     if (_HavingMatchList.Count > 0)
@@ -148,7 +149,8 @@ namespace VelveTia.Data.MySql
                 default:
                     throw new SqlBuilderException("SqlBuilder发生异常，指定的MergerType无效，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
             }
-            _LastMergeType = mergeType;
+            //And/Or跟随前面的Where或Having
+            _LastMergeType = mergeType == MergeType.And || mergeType == MergeType.Or ? _LastMergeType : mergeType;
         }
         internal void QueryMatch(QueryMatchInfo query)
         {
@@ -166,14 +168,14 @@ namespace VelveTia.Data.MySql
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行And操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
                     }
-                    this._QueryMatchList.Add(query);
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(query);
                     break;
                 case MergeType.Or:
                     if (_LastMergeType == MergeType.Null)
                     {
                         throw new SqlBuilderException("SqlBuilder发生异常，在进行And操作前未进行Where或Having操作，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
                     }
-                    this._QueryMatchList.Add(query);
+                    (_LastMergeType == MergeType.Having ? _HavingMatchList : _QueryMatchList).Add(query);
                     break;
                 case MergeType.Having:
                     if (_HavingMatchList.Count > 0)
@@ -185,7 +187,8 @@ namespace VelveTia.Data.MySql
                 default:
                     throw new SqlBuilderException("SqlBuilder发生异常，指定的MergerType无效，这将导致最终生成的sql语句无效", "public void QueryMatch(string fieldLeft, string fieldRight, string paraType, MatchType matchType, MergeType mergeType)");
             }
-            _LastMergeType = query.MergeType;
+            //And/Or跟随前面的Where或Having
+            _LastMergeType = query.MergeType == MergeType.And || query.MergeType == MergeType.Or ? _LastMergeType : query.MergeType;
         }
         #endregion
 
@@ -288,6 +291,11 @@ namespace VelveTia.Data.MySql
                                 }
                                 tempStr = tempStr.Remove(tempStr.Length - 2) + ") ";
                             }
+                            else
+                            {
+                                //空列表：IN不匹配任何行，NOT IN匹配所有行
+                                tempStr += queryMatch._MergeType + (queryMatch._MatchType == MatchType.In ? " 1 = 0 " : " 1 = 1 ");
+                            }
                         }
                         retSql += Environment.NewLine + tempStr;
                     }
@@ -328,12 +336,58 @@ namespace VelveTia.Data.MySql
                         }
                         endStr = endStr.Remove(endStr.Length - 2) + ") ";
                     }
+                    else
+                    {
+                        //空列表：IN不匹配任何行，NOT IN匹配所有行
+                        endStr += queryMatch._MergeType + (queryMatch._MatchType == MatchType.In ? " 1 = 0 " : " 1 = 1 ");
+                    }
                 }
                 //将Where语句加入到最终Sql语句中
                 if (!string.IsNullOrEmpty(endStr))
                 {
                     retSql += Environment.NewLine + endStr;
                 }
+                retSql += String.IsNullOrEmpty(_GroupByString) ? "" : Environment.NewLine + _GroupByString + " ";
+                //添加Having匹配条件
+                var havingStr = "";
+                for (int i = 0; i < _HavingMatchList.Count; i++)
+                {
+                    var queryMatch = _HavingMatchList[i];
+                    if (queryMatch._MatchType != MatchType.In && queryMatch._MatchType != MatchType.NotIn)
+                    {
+                        if (queryMatch._IsFieldMatchField == false)
+                        {
+                            var fromParaName = "?p_having" + i;
+                            havingStr += queryMatch._MergeType + " " + CreateQueryParaExpress(queryMatch._FieldLeft, fromParaName, queryMatch._MatchType) + " ";
+                            paraList += fromParaName + ", ";
+                            prepareParaList += "SET " + fromParaName + " = " + queryMatch._FieldValue + "; ";
+                        }
+                        else
+                        {
+                            havingStr += queryMatch._MergeType + " " + CreateQueryExpress(queryMatch._FieldLeft, queryMatch._FieldRight, queryMatch._MatchType) + " ";
+                        }
+                    }
+                    else if (queryMatch._FieldValueList.Length > 0)
+                    {
+                        var matchTypeStr = queryMatch._MatchType == MatchType.In ? "IN" : "NOT IN";
+                        havingStr += queryMatch._MergeType + " " + queryMatch._FieldLeft + " " + matchTypeStr + " (";
+                        for (int k = 0; k < queryMatch._FieldValueList.Length; k++)
+                        {
+                            var fromParaName = "?p_having_" + matchTypeStr + "_" + i + "_" + k;
+                            havingStr += fromParaName + ", ";
+                            paraList += fromParaName + ", ";
+                            prepareParaList += "SET " + fromParaName + " = " + queryMatch._FieldValueList[k] + "; ";
+                        }
+                        havingStr = havingStr.Remove(havingStr.Length - 2) + ") ";
+                    }
+                    else
+                    {
+                        havingStr += queryMatch._MergeType + (queryMatch._MatchType == MatchType.In ? " 1 = 0 " : " 1 = 1 ");
+                    }
+                }
+                retSql += String.IsNullOrEmpty(havingStr) ? "" : Environment.NewLine + havingStr;
+                //添加排序
+                retSql += String.IsNullOrEmpty(_OrderByString) ? "" : Environment.NewLine + _OrderByString + " ";
                 //添加分页数
                 if (_SkipNum > 0 && _TakeNum > 0)
                 {
@@ -343,12 +397,6 @@ namespace VelveTia.Data.MySql
                 {
                     retSql += " LIMIT " + _TakeNum + " ";
                 }
-                //添加排序
-                if (_SkipNum == 0)
-                {
-                    retSql += String.IsNullOrEmpty(_OrderByString) ? "" : Environment.NewLine + _OrderByString + " ";
-                }
-                retSql += String.IsNullOrEmpty(_GroupByString) ? "" : Environment.NewLine + _GroupByString + " ";
                 retSql += "\";";
                 //处理参数字符串问题
                 if (paraList.EndsWith(", "))
@@ -429,6 +477,11 @@ namespace VelveTia.Data.MySql
                         }
                         endStr = endStr.Remove(endStr.Length - 2) + ") ";
                     }
+                    else
+                    {
+                        //空列表：IN不匹配任何行，NOT IN匹配所有行
+                        endStr += queryMatch._MergeType + (queryMatch._MatchType == MatchType.In ? " 1 = 0 " : " 1 = 1 ");
+                    }
                 }
                 if (!String.IsNullOrEmpty(endStr))
                 {
@@ -486,6 +539,11 @@ namespace VelveTia.Data.MySql
                             prepareParaList += "SET " + fromParaName + " = " + queryMatch._FieldValueList[k] + "; ";
                         }
                         endStr = endStr.Remove(endStr.Length - 2) + ") ";
+                    }
+                    else
+                    {
+                        //空列表：IN不匹配任何行，NOT IN匹配所有行
+                        endStr += queryMatch._MergeType + (queryMatch._MatchType == MatchType.In ? " 1 = 0 " : " 1 = 1 ");
                     }
                 }
                 if (!String.IsNullOrEmpty(endStr))
