@@ -56,6 +56,8 @@ namespace VelveTia.Tests.Caching
             Assert.Equal("made", cache.Get(key + "i", init));
             Assert.Equal("made", cache.Get(key + "i", init));
             Assert.Equal(1, calls);
+            Assert.Equal(0, cache.Get<int>(key + "n"));
+            Assert.Equal(7, cache.Get(key + "n", () => 7));
 
             Assert.True(cache.Remove(key));
             Assert.Null(cache.Get<string>(key));

@@ -75,8 +75,8 @@ namespace VelveTia.Caching.Caches
             {
                 if (cacheMinutes <= 0)
                 {
-                    //永不过期
-                    SysCache.Insert(key, targetObject, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, updateCallBack);
+                    //永不过期：不会过时，也就不需要更新回调
+                    SysCache.Insert(key, targetObject, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.High, null);
                 }
                 else
                 {
@@ -103,7 +103,8 @@ namespace VelveTia.Caching.Caches
         /// <returns></returns>
         public T Get<T>(string key)
         {
-            return (T)SysCache.Get(key);
+            var item = SysCache.Get(key);
+            return item == null ? default(T) : (T)item;
         }
 
         /// <summary>
@@ -116,8 +117,9 @@ namespace VelveTia.Caching.Caches
         /// <returns></returns>
         public T Get<T>(string key, Func<T> initItemFunc, int cacheMinutes = 0)
         {
-            var t = (T)SysCache.Get(key);
-            if (t == null)
+            var item = SysCache.Get(key);
+            var t = item == null ? default(T) : (T)item;
+            if (item == null)
             {
                 t = initItemFunc();
                 //设置值
