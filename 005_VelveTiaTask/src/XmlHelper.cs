@@ -38,9 +38,15 @@ namespace VelveTia.Task
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
                 FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                xmlDoc.Load(stream);
-                stream.Close();
-                stream.Dispose();
+                try
+                {
+                    xmlDoc.Load(stream);
+                }
+                finally
+                {
+                    stream.Close();
+                    stream.Dispose();
+                }
                 XmlNode xNode = xmlDoc.SelectSingleNode(NodeLocalName);
                 return xNode;
             }

@@ -66,7 +66,7 @@ namespace VelveTia.Tests.Task
 
         private static string Cron(string name, string method, string express)
         {
-            return "<CronTask TaskName=\"" + name + "\" IsRun=\"true\" ClassName=\"" + Class + "\" MethodName=\"" + method + "\" TimeExpress=\"" + express + "\" />";
+            return "<CronTask TaskName=\"" + name + "\" Patch=\"" + name + "\" IsRun=\"true\" ClassName=\"" + Class + "\" MethodName=\"" + method + "\" TimeExpress=\"" + express + "\" />";
         }
 
         [Theory]
@@ -123,7 +123,7 @@ namespace VelveTia.Tests.Task
         public void LoopTaskKeepsItsDueTimeWindowAndSingleRun()
         {
             string tasks = "<LoopTasks>"
-                + Loop("due", "DueTick", "IsRun=\"true\" DueTime=\"400\" Period=\"100\"")
+                + Loop("due", "DueTick", "IsRun=\"true\" DueTime=\"400\" Period=\"100\" Patch=\"p1\"")
                 + Loop("later", "WindowTick", "IsRun=\"true\" DueTime=\"10\" Period=\"50\" BeginTime=\"" + DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") + "\"")
                 + Loop("ended", "WindowTick", "IsRun=\"true\" DueTime=\"10\" Period=\"50\" EndTime=\"" + DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss") + "\"")
                 + Loop("slow", "Slow", "IsRun=\"true\" DueTime=\"10\" Period=\"20\"")
@@ -139,7 +139,7 @@ namespace VelveTia.Tests.Task
                 Thread.Sleep(900);
                 SpinWait.SpinUntil(() => TaskMethods.Due >= 2, 5000);
                 Isolated.Result(new[] { TaskMethods.FirstDueMs.ToString(), TaskMethods.Due.ToString(), TaskMethods.Window.ToString(), TaskMethods.MaxRunning.ToString(),
-                    TaskMethods.Off.ToString(), TaskMethods.Zero.ToString(), TaskMethods.AllMessages() });
+                    TaskMethods.Off.ToString(), TaskMethods.Zero.ToString(), TaskMethods.AllMessages(), ((LoopTask)TaskGlobal.TaskList[0]).Patch });
                 TaskGlobal.StopAll();
             });
 
@@ -151,6 +151,7 @@ namespace VelveTia.Tests.Task
             Assert.Equal("0", seen[5]);
             Assert.Contains("BeginTime设定不是时间类型 - soon", seen[6]);
             Assert.Contains("[zero] [Period值无效=0]", seen[6]);
+            Assert.Equal("p1", seen[7]);
         }
 
         [Fact]
@@ -164,7 +165,7 @@ namespace VelveTia.Tests.Task
                 Thread.Sleep(4200);
                 TaskGlobal.StopAll();
                 CronTask wrap = (CronTask)TaskGlobal.TaskList[1];
-                Isolated.Result(new object[] { TaskMethods.EvenSeconds.ToArray(), wrap.HourList.ToArray(), wrap.WeekDayList.ToArray() });
+                Isolated.Result(new object[] { TaskMethods.EvenSeconds.ToArray(), wrap.HourList.ToArray(), wrap.WeekDayList.ToArray(), wrap.Patch });
             });
 
             int[] seconds = (int[])seen[0];
@@ -172,6 +173,7 @@ namespace VelveTia.Tests.Task
             Assert.All(seconds, s => Assert.Equal(0, s % 2));
             Assert.Equal(new[] { 22, 23, 0, 1, 2 }, (int[])seen[1]);
             Assert.Equal(new[] { 5, 6, 0 }, (int[])seen[2]);
+            Assert.Equal("wrap", seen[3]);
         }
 
         [Fact]

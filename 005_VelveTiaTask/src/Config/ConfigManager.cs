@@ -180,7 +180,7 @@ namespace VelveTia.Task.Config
             }
             catch (Exception ex)
             {
-                TaskGlobal.Log.Error(ex, "初始化GlobalConfig发生异常 [VelveTia.Task.Config.ConfigManager.InitGlobalConfig] [" + node.InnerXml + "]");
+                TaskGlobal.Log.Error(ex, "初始化GlobalConfig发生异常 [VelveTia.Task.Config.ConfigManager.InitGlobalConfig] [" + (node == null ? string.Empty : node.InnerXml) + "]");
             }
 
             return null;

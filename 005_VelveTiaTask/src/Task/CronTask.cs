@@ -17,6 +17,7 @@ namespace VelveTia.Task.Task
             , String className, String methodName)
         {
             this.TaskName = taskName;
+            this.Patch = patch;
             this.IsRun = isRun;
 
             this.ClassName = className;

@@ -15,6 +15,7 @@ namespace VelveTia.Task.Task
             , Int64 dueTime, DateTime beginTime, DateTime endTime, String className, String methodName)
         {
             this.TaskName = taskName;
+            this.Patch = patch;
             this.IsRun = isRun;
 
             this.Period = period;
