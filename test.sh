@@ -18,10 +18,28 @@ if ! rabbitmqctl status > /dev/null 2>&1; then
   rabbitmq-server -detached > /dev/null 2>&1
   for i in $(seq 1 60); do rabbitmqctl status > /dev/null 2>&1 && break; sleep 2; done
 fi
-# SMTP on port 25: aiosmtpd writes each mail under $VELVETIA_MAILDIR/new
+# SMTP on port 25: aiosmtpd writes each mail under $VELVETIA_MAILDIR/new. It offers STARTTLS with a
+# self-signed certificate made here ($VELVETIA_SMTP_CERT) and, after it, AUTH for the login
+# user/password; mail without either is taken too. Mono's TLS client offers only signature
+# algorithms that Debian's OpenSSL refuses at its default security level, so this server alone
+# runs with level 0.
 export VELVETIA_MAILDIR=/tmp/velvetia-mail-$$
+export VELVETIA_SMTP_CERT=/tmp/velvetia-smtp.crt
+[ -f "$VELVETIA_SMTP_CERT" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=127.0.0.1 -keyout /tmp/velvetia-smtp.key -out "$VELVETIA_SMTP_CERT" 2> /dev/null
+printf 'openssl_conf = c\n[c]\nssl_conf = s\n[s]\nsystem_default = d\n[d]\nMinProtocol = TLSv1\nCipherString = DEFAULT@SECLEVEL=0\n' > /tmp/velvetia-openssl.cnf
+smtp='
+import ssl, sys, time
+from aiosmtpd.controller import Controller
+from aiosmtpd.handlers import Mailbox
+from aiosmtpd.smtp import AuthResult
+tls = ssl.create_default_context(ssl.Purpose.CLIENT_AUTH)
+tls.load_cert_chain(sys.argv[2], "/tmp/velvetia-smtp.key")
+login = lambda server, session, envelope, mechanism, data: AuthResult(success=(data.login, data.password) == (b"user", b"password"))
+Controller(Mailbox(sys.argv[1]), hostname="127.0.0.1", port=25, tls_context=tls, require_starttls=False, authenticator=login).start()
+while True: time.sleep(3600)
+'
 [ -f /tmp/velvetia-smtp.pid ] && kill "$(cat /tmp/velvetia-smtp.pid)" 2> /dev/null && sleep 1 || true
-(/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$VELVETIA_MAILDIR" > /dev/null 2>&1 & echo $! > /tmp/velvetia-smtp.pid)
+(OPENSSL_CONF=/tmp/velvetia-openssl.cnf /usr/bin/python3 -c "$smtp" "$VELVETIA_MAILDIR" "$VELVETIA_SMTP_CERT" > /tmp/velvetia-smtp.log 2>&1 & echo $! > /tmp/velvetia-smtp.pid)
 for i in $(seq 1 30); do [ -d "$VELVETIA_MAILDIR/new" ] && break; sleep 1; done
 
 # FTP on port 2121 with the login velvetia/velvetia

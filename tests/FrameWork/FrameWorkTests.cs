@@ -118,8 +118,20 @@ namespace VelveTia.Tests.FrameWork
         {
             string subject = "helper-" + Guid.NewGuid().ToString("N");
 
-            EMailHelper.SendMail("app@velvetia.test", "ops@velvetia.test", subject, "<p>hello mail</p>", "127.0.0.1", "user", "password");
+            // STARTTLS with the test server's own certificate
+            string certificate = new System.Security.Cryptography.X509Certificates.X509Certificate(Environment.GetEnvironmentVariable("VELVETIA_SMTP_CERT")).GetCertHashString();
+            bool overTls = false;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => overTls = cert.GetCertHashString() == certificate;
+            try
+            {
+                EMailHelper.SendMail("app@velvetia.test", "ops@velvetia.test", subject, "<p>hello mail</p>", "127.0.0.1", "user", "password");
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = null;
+            }
 
+            Assert.True(overTls);
             string mail = DeliveryTests.Mail(subject);
             Assert.Contains("From: app@velvetia.test", mail);
             Assert.Contains("Content-Type: text/html", mail);
@@ -139,16 +151,26 @@ namespace VelveTia.Tests.FrameWork
             Assert.Equal("", message);
             Assert.False(NetCommandHelper.CheckFtp("ftp://127.0.0.1:2121/", "velvetia", "wrong", out status, out message));
             Assert.Contains("530", message);
+            Assert.Equal(FtpStatusCode.NotLoggedIn, status);
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Assert.True(NetCommandHelper.CheckTcp("127.0.0.1", port, out message));
+            using (Socket accepted = listener.AcceptSocket())
+            {
+                accepted.ReceiveTimeout = 5000;
+                Assert.Equal(0, accepted.Receive(new byte[1]));
+            }
             listener.Stop();
             Assert.False(NetCommandHelper.CheckFtp("ftp://127.0.0.1:" + port + "/", "velvetia", "velvetia", out status, out message));
             Assert.StartsWith("+Error^$^", message);
             Assert.False(NetCommandHelper.CheckTcp("127.0.0.1", port, out message));
             Assert.NotEqual("", message);
-            Assert.True(NetCommandHelper.CheckUdp("127.0.0.1", port, out message));
+            Assert.False(NetCommandHelper.CheckUdp("127.0.0.1", port, out message));
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                Assert.True(NetCommandHelper.CheckUdp("127.0.0.1", ((IPEndPoint)udp.Client.LocalEndPoint).Port, out message));
+            }
         }
 
         [Theory]
@@ -176,6 +198,11 @@ namespace VelveTia.Tests.FrameWork
             MemoryStream decrypted = new MemoryStream();
             given.DecryptStream(new MemoryStream(encrypted.ToArray()), decrypted);
             Assert.Equal(data, decrypted.ToArray());
+            encrypted = new MemoryStream();
+            given.EncryptStream(new MemoryStream(data) { Position = 10 }, encrypted);
+            decrypted = new MemoryStream();
+            given.DecryptStream(new MemoryStream(new byte[10].Concat(encrypted.ToArray()).ToArray()) { Position = 10 }, decrypted);
+            Assert.Equal(data.Skip(10), decrypted.ToArray());
 
             Cryptography right = new Cryptography { CryptoType = type, Key = Enumerable.Range(1, algorithm.Key.Length).Select(i => (byte)i).ToArray(), Iv = new byte[algorithm.IV.Length] };
             right.Encrypt("秘密 text");

@@ -340,7 +340,7 @@ namespace VelveTia.Tests.Logging
                 LoggerFactory.GetLogger("App").Info("before");
                 string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelveTia.Logging.config");
                 System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("targets=\"first\"", "targets=\"second\"").Replace("<Targets>", "<Targets>" + File("second", "isasyn=\"true\"").Replace("$DIR", AppDomain.CurrentDomain.BaseDirectory)));
-                for (int i = 0; i < 100 && !System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "second.log")); i++)
+                for (int i = 0; i < 100 && !Read(AppDomain.CurrentDomain.BaseDirectory, "second.log").Contains("after"); i++)
                 {
                     Thread.Sleep(100);
                     LoggerFactory.GetLogger("App").Info("after");

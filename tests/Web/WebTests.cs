@@ -18,12 +18,17 @@ namespace VelveTia.Tests.Web
         private const string Site = "http://127.0.0.1:8080/";
         private readonly CookieContainer cookies = new CookieContainer();
 
-        private HttpWebResponse Get(string path, string referer = null)
+        private HttpWebResponse Get(string path, string referer = null, string forwardedFor = null)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Site + path);
             request.CookieContainer = cookies;
             request.UserAgent = "velvetia-test";
             request.Referer = referer;
+            if (forwardedFor != null)
+            {
+                request.Headers.Add("Via", "1.1 velvetia-proxy");
+                request.Headers.Add("X-Forwarded-For", forwardedFor);
+            }
             try
             {
                 return (HttpWebResponse)request.GetResponse();
@@ -34,9 +39,9 @@ namespace VelveTia.Tests.Web
             }
         }
 
-        private string Text(string path, string referer = null)
+        private string Text(string path, string referer = null, string forwardedFor = null)
         {
-            using (HttpWebResponse response = Get(path, referer))
+            using (HttpWebResponse response = Get(path, referer, forwardedFor))
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {
                 return reader.ReadToEnd();
@@ -125,6 +130,9 @@ namespace VelveTia.Tests.Web
 
             Assert.Equal(new[] { "127.0.0.1", Site + "Server.ashx?q=1", "/Server.ashx?q=1", Site + "from", "127.0.0.1", "127.0.0.1", "127.0.0.1", "127.0.0.1",
                 "/Server.ashx", "127.0.0.1", "8080", "GET", "HTTP/1.1", Site + "from", "q=1", "True" }, values);
+            // through a proxy on this machine: the entry that proxy added, not what the client sent
+            values = Text("Server.ashx", null, "198.51.100.7, 203.0.113.9").Split('\n');
+            Assert.Equal(new[] { "203.0.113.9", "203.0.113.9", "198.51.100.7, 203.0.113.9" }, new[] { values[5], values[6], values[7] });
         }
 
         [Fact]
@@ -132,7 +140,7 @@ namespace VelveTia.Tests.Web
         {
             string[] values = Text("Controls.ashx").Split('\n');
 
-            Assert.Equal(new[] { "1:1", "a,b", "&lt;b&gt;&amp;&lt;/b&gt;", "return confirm('Sure\\u0027s?');", "alert('Done');return false;", "long...", "short" }, values);
+            Assert.Equal(new[] { "1:1", "a,b", "&lt;b&gt;&amp;&lt;/b&gt;", "return confirm('Sure\\u0027s?');", "alert('Done');return false;", "long...", "short", "1:x" }, values);
         }
     }
 }

@@ -19,6 +19,8 @@ public class Controls : System.Web.IHttpHandler
         table.Rows.Add("a", "x");
         GridView grid = new GridView();
         ControlHelper.BindDataToGV(table, grid, false);
+        GridView paged = new GridView { AllowPaging = true, PageSize = 2 };
+        ControlHelper.BindDataToGV(table, paged, true);
         Label label = new Label();
         ControlHelper.SetLabel(label, "<b>&</b>");
         Button confirm = new Button(), info = new Button();
@@ -27,6 +29,7 @@ public class Controls : System.Web.IHttpHandler
         ControlHelper.SetTextView(table, 0, "Text", 4, "...");
         ControlHelper.SetTextView(table, 1, "Text", 10, "...");
         context.Response.Write(string.Join("\n", empty.Rows.Count + ":" + empty.Rows[0].Cells.Count, string.Join(",", ControlHelper.GetGVPointText(grid, 0, null)),
-            label.Text, confirm.Attributes["onclick"], info.Attributes["onclick"], table.Rows[0]["Text"], table.Rows[1]["Text"]));
+            label.Text, confirm.Attributes["onclick"], info.Attributes["onclick"], table.Rows[0]["Text"], table.Rows[1]["Text"],
+            paged.PageIndex + ":" + paged.Rows[0].Cells[1].Text));
     }
 }

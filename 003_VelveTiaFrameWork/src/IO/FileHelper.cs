@@ -45,7 +45,7 @@ namespace VelveTia.FrameWork.IO
                 string dir = Path.GetDirectoryName(fileName);
                 // Missing parent folders are created before opening, so the writer does not fail
                 // on a new path.
-                if (!Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
@@ -155,7 +155,7 @@ namespace VelveTia.FrameWork.IO
         {
             //建立路径
             string dir = Path.GetDirectoryName(fileTarget);
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }

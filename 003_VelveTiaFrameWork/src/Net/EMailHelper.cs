@@ -24,13 +24,22 @@ namespace VelveTia.FrameWork.Net
         {
             MailMessage msg = new MailMessage(SendFrom, SendTo, strTitle, strBody);
             SmtpClient client = new SmtpClient(SmtpServer);
+            client.EnableSsl = true;
             client.UseDefaultCredentials = false;
             client.Credentials = new NetworkCredential(SmtpID, SmtpPassWord);
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
             msg.BodyEncoding = Encoding.Default;
             msg.IsBodyHtml = true;
 
-            client.Send(msg);
+            try
+            {
+                client.Send(msg);
+            }
+            finally
+            {
+                msg.Dispose();
+                client.Dispose();
+            }
         }
     }
 }

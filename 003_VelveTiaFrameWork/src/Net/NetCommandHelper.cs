@@ -21,6 +21,7 @@ namespace VelveTia.FrameWork.Net
             time = 0;
             Ping objP = new Ping();
             PingReply objPR = objP.Send(ip);
+            objP.Dispose();
             if (objPR.Status == IPStatus.Success)
             {
                 time = objPR.RoundtripTime;
@@ -84,6 +85,8 @@ namespace VelveTia.FrameWork.Net
             catch (Exception ex)
             {
                 errMsg += "+Error^$^" + ex.Message;
+                //失败时服务器的响应在异常里
+                response = (ex as WebException)?.Response as FtpWebResponse;
                 if (response != null)
                 {
                     ftpStatus = response.StatusCode;
@@ -99,6 +102,7 @@ namespace VelveTia.FrameWork.Net
                 }
                 if (response != null)
                 {
+                    response.Close();
                     response = null;
                 }
             }
@@ -123,6 +127,7 @@ namespace VelveTia.FrameWork.Net
             {
                 //构建一个TcpClient
                 TcpClient Client = new TcpClient(ip, port);
+                Client.Close();
                 IsOpen = true;
             }
             catch (Exception ex)
@@ -149,8 +154,20 @@ namespace VelveTia.FrameWork.Net
             //UDP方式
             try
             {
-                //构建一个UdpClient
-                UdpClient Client = new UdpClient(ip, port);
+                //构建一个UdpClient，发出一个数据包：端口没有开放时对方回复端口不可达，接收时抛出异常；等不到回复视为开放
+                using (UdpClient Client = new UdpClient(ip, port))
+                {
+                    Client.Client.ReceiveTimeout = 1000;
+                    Client.Send(new byte[1], 1);
+                    IPEndPoint remote = null;
+                    try
+                    {
+                        Client.Receive(ref remote);
+                    }
+                    catch (SocketException ex) when (ex.SocketErrorCode == SocketError.TimedOut)
+                    {
+                    }
+                }
                 IsOpen = true;
             }
             catch (Exception ex)

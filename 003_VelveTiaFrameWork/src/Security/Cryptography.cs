@@ -277,15 +277,18 @@ namespace VelveTia.FrameWork.Security
                     if ((totalLength - readTotalLength) < (long)4096)
                     {
                         length = SInput.Read(buffy, 0, (int)(totalLength - readTotalLength));
-                        encStream.Write(buffy, 0, (int)(totalLength - readTotalLength));
-                        readTotalLength += (int)(totalLength - readTotalLength);
                     }
                     else
                     {
                         length = SInput.Read(buffy, 0, 4096);
-                        encStream.Write(buffy, 0, buffy.Length);
-                        readTotalLength += length;
                     }
+                    //只写入实际读到的字节，读不到时结束
+                    if (length == 0)
+                    {
+                        break;
+                    }
+                    encStream.Write(buffy, 0, length);
+                    readTotalLength += length;
                 }
 
                 encStream.FlushFinalBlock();
@@ -332,15 +335,18 @@ namespace VelveTia.FrameWork.Security
                     if ((totalLength - readTotalLength) < (long)4096)
                     {
                         length = SInput.Read(buffy, 0, (int)(totalLength - readTotalLength));
-                        decStream.Write(buffy, 0, (int)(totalLength - readTotalLength));
-                        readTotalLength += (int)(totalLength - readTotalLength);
                     }
                     else
                     {
                         length = SInput.Read(buffy, 0, 4096);
-                        decStream.Write(buffy, 0, buffy.Length);
-                        readTotalLength += length;
                     }
+                    //只写入实际读到的字节，读不到时结束
+                    if (length == 0)
+                    {
+                        break;
+                    }
+                    decStream.Write(buffy, 0, length);
+                    readTotalLength += length;
                 }
 
                 // A wrong key, wrong IV or damaged input usually surfaces here as a padding

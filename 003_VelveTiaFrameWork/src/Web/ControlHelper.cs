@@ -79,7 +79,8 @@ namespace VelveTia.FrameWork.Web
             }
             if (gv.AllowPaging)
             {
-                if (UpdateFlag) { gv.PageIndex = gv.PageCount - 1; }
+                //翻到最后一页后重新绑定
+                if (UpdateFlag && gv.PageIndex != gv.PageCount - 1) { gv.PageIndex = gv.PageCount - 1; gv.DataBind(); }
             }
         }
 

@@ -6,6 +6,7 @@
  * method supplies its own fallback.
  */
 using System;
+using System.Linq;
 using System.Web;
 
 namespace VelveTia.FrameWork.Web
@@ -107,12 +108,13 @@ namespace VelveTia.FrameWork.Web
         {
             string result = string.Empty;
 
-            // X-Forwarded-For is consulted only when a Via header is also present, and only its
-            // first entry is used: a header of "A, B" gives "A". With no Via header, or Via
+            // X-Forwarded-For is consulted only when the request comes from a proxy on this
+            // machine (Request.IsLocal) that sends a Via header, and only its last entry, the one
+            // that proxy added, is used: a header of "A, B" gives "B". Otherwise, or with Via but
             // without X-Forwarded-For, the method falls back to REMOTE_ADDR.
-            if (HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null)
+            if (HttpContext.Current.Request.IsLocal && HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null)
             {
-                result = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].Split(',')[0] : string.Empty;
+                result = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].Split(',').Last().Trim() : string.Empty;
             }
 
             if (string.IsNullOrEmpty(result))
@@ -133,7 +135,7 @@ namespace VelveTia.FrameWork.Web
         }
 
         /// <summary>
-        /// 获取客户端IP(IIS代理可用,但返回的是第一个IP)
+        /// 获取客户端IP(本机代理可用,返回的是代理添加的IP)
         /// </summary>
         /// <returns></returns>
         public static string GetVIAIP()
@@ -142,10 +144,9 @@ namespace VelveTia.FrameWork.Web
 
             if (HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null)
             {
-                // When a Via header exists, its whole raw value is returned unsplit. The Via
-                // header names the protocols and proxies the request passed through. Otherwise
-                // UserHostAddress is used.
-                result = HttpContext.Current.Request.ServerVariables["HTTP_VIA"].ToString();
+                // When a Via header exists, the client address comes from GetRealRemoteAddr.
+                // Otherwise UserHostAddress is used.
+                result = GetRealRemoteAddr();
             }
 
             if (string.IsNullOrEmpty(result))

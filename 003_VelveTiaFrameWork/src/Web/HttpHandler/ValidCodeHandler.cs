@@ -121,7 +121,7 @@ namespace VelveTia.FrameWork.Web.HttpHandler
                         int x2 = random.Next(image.Width);
                         int y1 = random.Next(image.Height);
                         int y2 = random.Next(image.Height);
-                        g.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                        g.DrawLine(Pens.Silver, x1, y1, x2, y2);
                     }
                 }
                 //字体设置
@@ -131,6 +131,8 @@ namespace VelveTia.FrameWork.Web.HttpHandler
                  Color.Blue, Color.DarkRed, 1.2f, true);
                 //画图片的字符串
                 g.DrawString(checkCode, font, brush, 2, 2);
+                font.Dispose();
+                brush.Dispose();
                 //画图片的干扰码，交错显示
                 if (IsUseFrontDraw == true)
                 {
@@ -144,7 +146,7 @@ namespace VelveTia.FrameWork.Web.HttpHandler
                     }
                 }
                 //画图片的边框线
-                g.DrawRectangle(new Pen(Color.Silver), 0, 0, image.Width - 1, image.Height - 1);
+                g.DrawRectangle(Pens.Silver, 0, 0, image.Width - 1, image.Height - 1);
                 //保存图片数据
                 MemoryStream stream = new MemoryStream();
                 image.Save(stream, ImageFormat.Gif);
