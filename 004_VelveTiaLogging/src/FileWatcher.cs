@@ -26,6 +26,10 @@ namespace VelveTia.Logging
             this._Watcher.NotifyFilter = NotifyFilters.LastWrite;//文件被修改的过滤器
 
             this._Watcher.IncludeSubdirectories = true;
+            this._Watcher.Created += OnCreated;
+            this._Watcher.Deleted += OnDeleted;
+            this._Watcher.Changed += OnChanged;
+            this._Watcher.Renamed += OnRenamed;
         }
 
         public void Start()
@@ -57,7 +61,7 @@ namespace VelveTia.Logging
         private void OnRenamed(Object source, RenamedEventArgs sender)
         {
             string str = "配置文件[{0}] 激活OnRenamed事件，被重命名为：{1}！";
-            str = string.Format(str, sender.FullPath, sender.OldFullPath);
+            str = string.Format(str, sender.OldFullPath, sender.FullPath);
             InnerLogger.Info(str);
         }
     }

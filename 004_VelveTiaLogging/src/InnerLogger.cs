@@ -112,15 +112,16 @@ namespace VelveTia.Logging
                             }
                         }
                         catch { }
-                    }
-                    using (StreamWriter fs = new StreamWriter(FileName, true, Encoding.Default))
-                    {
-                        string text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffff");
-                        text += " ";
-                        text += "[" + level + "]";
-                        text += " ";
-                        text += customerInfo;
-                        fs.WriteLine(text);
+                        //写入也在锁内，并发写入时不会因文件被占用而丢失
+                        using (StreamWriter fs = new StreamWriter(FileName, true, Encoding.Default))
+                        {
+                            string text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffff");
+                            text += " ";
+                            text += "[" + level + "]";
+                            text += " ";
+                            text += customerInfo;
+                            fs.WriteLine(text);
+                        }
                     }
                 }
             }

@@ -483,7 +483,7 @@ namespace VelveTia.Logging
                             catch (Exception ex)
                             {
                                 InnerLogger.Warn("日志目标记录日志发生异常 [Logger=" + this.LoggerName
-                                    + "] [Level=" + loggerLevel
+                                    + "] [Level=" + loggerLevel.Level
                                     + "] [Target=" + target.Name
                                     + "] [EX=" + ex.ToString() + "]");
                             }
@@ -505,7 +505,7 @@ namespace VelveTia.Logging
                                 catch (Exception ex)
                                 {
                                     InnerLogger.Warn("日志目标记录日志发生异常 [Logger=" + this.LoggerName
-                                        + "] [Level=" + loggerLevel
+                                        + "] [Level=" + loggerLevel.Level
                                         + "] [Target=" + target.Name
                                         + "] [EX=" + ex.ToString() + "]");
                                 }
@@ -517,7 +517,7 @@ namespace VelveTia.Logging
             catch (Exception ex)
             {
                 InnerLogger.Warn("日志目标记录日志发生异常 [Logger=" + this.LoggerName
-                    + "] [Level=" + loggerLevel
+                    + "] [Level=" + loggerLevel.Level
                     + "] [EX=" + ex.ToString() + "]");
                 //实例化自定义异常
                 Unity.CreateException(ex.Message, ex);

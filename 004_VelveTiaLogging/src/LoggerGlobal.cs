@@ -54,6 +54,8 @@ namespace VelveTia.Logging
 
                     ConfigManager.InitCurrentLogConfig();
                     AppDomain.CurrentDomain.DomainUnload += GlobalStopEvent;
+                    //默认应用程序域不会触发DomainUnload，进程退出时回收
+                    AppDomain.CurrentDomain.ProcessExit += GlobalStopEvent;
 
                     TargetQueue_Default = new TargetQueue("default");
                     TargetQueue_File = new TargetQueue("file");

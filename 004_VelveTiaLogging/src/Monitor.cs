@@ -22,6 +22,7 @@ namespace VelveTia.Logging
             return FileLogCount + EMailLogCount + MSMQLogCount + EventLogCount + UdpLogCount + TraceLogCount + HttpLogCount;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static void SetCount(object target)
         {
             if (target == null)

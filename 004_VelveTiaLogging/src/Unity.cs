@@ -72,14 +72,14 @@ namespace VelveTia.Logging
             StringBuilder sb = new StringBuilder();
             Type t = obj.GetType();
             // GetProperties returns public properties only, instance and static. A property
-            // without a getter keeps the name "NULLProperty" and is then skipped.
+            // without a getter, or an indexer, keeps the name "NULLProperty" and is then skipped.
             PropertyInfo[] propArray = t.GetProperties();
             for (int i = 0; i < propArray.Length; i++)
             {
                 PropertyInfo pi = propArray[i];
                 string name = "NULLProperty";
 
-                if (pi != null && pi.CanRead)
+                if (pi != null && pi.CanRead && pi.GetIndexParameters().Length == 0)
                     name = pi.Name;
 
                 // NoList must not be null. It is matched case-insensitively as a substring with
@@ -125,7 +125,7 @@ namespace VelveTia.Logging
                 PropertyInfo pi = propArray[i];
                 string name = "NULLProperty";
 
-                if (pi != null && pi.CanRead)
+                if (pi != null && pi.CanRead && pi.GetIndexParameters().Length == 0)
                     name = pi.Name;
 
                 // This uses the same matching as BuildObjectInfoWithNoList but inverted: only

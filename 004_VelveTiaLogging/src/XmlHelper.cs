@@ -58,9 +58,15 @@ namespace VelveTia.Logging
                 XmlDocument dom = new XmlDocument();
                 dom.XmlResolver = null;
                 FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                dom.Load(fs);
-                fs.Close();
-                fs.Dispose();
+                try
+                {
+                    dom.Load(fs);
+                }
+                finally
+                {
+                    fs.Close();
+                    fs.Dispose();
+                }
                 XmlNode node = dom.SelectSingleNode(NodeLocalName);
                 dom = null;
                 return node;

@@ -45,7 +45,7 @@ namespace VelveTia.Tests.Logging
         {
             string id = Guid.NewGuid().ToString("N");
             string dir = Program("VelveTia.Logging.config", Config("",
-                MailTarget("now", "now-" + id) + MailTarget("held", "held-" + id, "LimitLogCount=\"2\"") + MailTarget("stop", "stop-" + id, "LimitLogCount=\"10\""),
+                MailTarget("now", "now-" + id) + MailTarget("held", "held-" + id, "LimitLogCount=\"2\"") + MailTarget("stop", "stop-" + id, "LimitLogCount=\"10\"").Replace("\"mail\"", "\"email\""),
                 "<Logger name=\"App\"><Level level=\"Info\" targets=\"now\" /><Level level=\"Warn\" targets=\"held\" /><Level level=\"Error\" targets=\"stop\" /></Logger>"));
 
             Isolated.Run(dir, () =>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -146,6 +147,10 @@ namespace VelveTia.Tests.Logging
             Isolated.Run(dir, StartAndInfo, "text", "hidden");
 
             Assert.Equal("", Read(dir, "a.log"));
+            // without a Global node: IsLog is on
+            dir = Program("VelveTia.Logging.config", "<VelveTia.Logging><Targets>" + File("a") + "</Targets><Loggers><Logger name=\"App\"><Level level=\"Info\" targets=\"a\" /></Logger></Loggers></VelveTia.Logging>");
+            Isolated.Run(dir, StartAndInfo, "text", "shown");
+            Assert.Contains("shown", Read(dir, "a.log"));
         }
 
         [Fact]
@@ -159,6 +164,33 @@ namespace VelveTia.Tests.Logging
 
             byte[] bytes = System.IO.File.ReadAllBytes(Path.Combine(dir, DateTime.Now.ToString("yyyy-MM-dd"), "day.log"));
             Assert.Equal(Encoding.GetEncoding("gb2312").GetBytes("日志内容" + Environment.NewLine), bytes);
+        }
+
+        [Fact]
+        public void FileTargetStartsANewFileWhenItsNameChangesAndWritesABareNameBesideTheProgram()
+        {
+            string dir = Program("VelveTia.Logging.config", Config("",
+                "<target name=\"roll\" type=\"file\" filename=\"$DIR/roll-{second}.log\" LimitLogCount=\"2\" /><target name=\"bare\" type=\"file\" />",
+                "<Logger name=\"App\"><Level level=\"Info\" targets=\"roll,bare\" /></Logger>"));
+
+            Isolated.Run(dir, () =>
+            {
+                string current = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                LoggerGlobal.GlobalInit();
+                Logger app = LoggerFactory.GetLogger("App");
+                app.Info("e1");
+                app.Info("e2");
+                app.Info("e3");
+                Thread.Sleep(1100);
+                app.Info("e4");
+                Directory.SetCurrentDirectory(current);
+            });
+
+            string[] files = Directory.GetFiles(dir, "roll-*.log");
+            Assert.Equal(2, files.Length);
+            Assert.Equal("e1e2e3e4", string.Concat(files.Select(System.IO.File.ReadAllText).OrderBy(text => text)).Replace(Environment.NewLine, ""));
+            Assert.Contains("e4", Read(dir, "FileLog.txt"));
         }
 
         [Fact]
@@ -351,6 +383,34 @@ namespace VelveTia.Tests.Logging
             Assert.Contains("before", Read(dir, "first.log"));
             Assert.DoesNotContain("after", Read(dir, "first.log"));
             Assert.Contains("after", (string)written);
+            Assert.Contains("激活OnChanged事件", Read(dir, "VelveTia.Logging.log"));
+        }
+
+        [Fact]
+        public void AProgramEndsByItselfAndHandsOverQueuedEntriesAndCountsAtExit()
+        {
+            string dir = Program("VelveTia.Logging.config", Config("IsAsyn=\"true\"", File("a", "isasyn=\"true\""), "<Logger name=\"App\"><Level level=\"Info\" targets=\"a\" /></Logger>",
+                "<Counters><Counter name=\"hits\" collectperiod=\"5\" /></Counters><Queues><Queue name=\"jobs\" /></Queues>"));
+            string source = "class P { static void Main() { VelveTia.Logging.LoggerGlobal.GlobalInit();"
+                + " for (int i = 0; i < 300; i++) VelveTia.Logging.LoggerFactory.GetLogger(\"App\").Info(\"entry\" + i);"
+                + " VelveTia.Logging.Queue.QueueFactory.GetQueue(\"jobs\");"
+                + " VelveTia.Logging.Counter.Counter hits = VelveTia.Logging.Counter.CounterFactory.GetCounter(\"hits\");"
+                + " hits.OnSaveCountInfo = (k, n) => { System.IO.File.AppendAllText(\"count.txt\", k + \"=\" + n); return true; };"
+                + " for (int i = 0; i < 1000; i++) hits.AddCount(\"x\", 1); } }";
+            System.CodeDom.Compiler.CompilerParameters options = new System.CodeDom.Compiler.CompilerParameters(new[] { Path.Combine(dir, "VelveTia.Logging.dll") }, Path.Combine(dir, "program.exe")) { GenerateExecutable = true };
+            Assert.Empty(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, source).Errors);
+
+            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "program.exe") { WorkingDirectory = dir, UseShellExecute = false }))
+            {
+                bool ended = program.WaitForExit(60000);
+                if (!ended)
+                {
+                    program.Kill();
+                }
+                Assert.True(ended);
+            }
+            Assert.Equal(300, Read(dir, "a.log").Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Length);
+            Assert.Equal("x=1000", Read(dir, "count.txt"));
         }
 
         [Fact]
@@ -364,7 +424,9 @@ namespace VelveTia.Tests.Logging
                 LoggerGlobal.GlobalInit();
                 List<string> seen = new List<string>();
                 Counter hits = CounterFactory.GetCounter("hits");
-                hits.OnSaveCountInfo = (key, count) => { lock (seen) seen.Add(key + "=" + count); return true; };
+                int saves = 0;
+                // the first save fails: its count is kept for the next one
+                hits.OnSaveCountInfo = (key, count) => { if (saves++ == 0) throw new IOException("save failed"); lock (seen) seen.Add(key + "=" + count); return true; };
                 hits.AddCount("a", 2);
                 hits.AddCount("a", 3);
                 hits.AddCount("b", 1);
@@ -383,7 +445,7 @@ namespace VelveTia.Tests.Logging
                 }
             });
 
-            Assert.Equal("a=5,b=1|3", saved);
+            Assert.Equal("b=1,a=5|3", saved);
             Assert.Equal("x=90004", Read(dir, "unload.txt"));
         }
 
@@ -456,6 +518,7 @@ namespace VelveTia.Tests.Logging
 
             Assert.Same(inner, Unity.GetTrueException(outer));
             Assert.Same(inner, Unity.GetTrueException(inner));
+            Assert.Contains("Count: [2]", Unity.BuildObjectInfo(new List<int> { 1, 2 }));
             Assert.Contains("ExceptionMessage:[inner]", LogConvert.ParseSimpleEx(outer).ToString());
             ComplexExEntity complex = LogConvert.ParseComplexEx(outer);
             Assert.Contains("EnvironmentAppDomainName:[#AppDomainName:" + AppDomain.CurrentDomain.FriendlyName + "]", complex.ToString());

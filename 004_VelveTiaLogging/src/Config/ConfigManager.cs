@@ -99,6 +99,12 @@ namespace VelveTia.Logging.Config
                 Unity.CreateException("没有找到VelveTia.Logging相应的配置文件!", new ApplicationException("没有找到VelveTia.Logging相应的配置文件!"));
             }
 
+            //重新加载时先停止原有的监视，否则每次修改会触发多次重新加载
+            if (Watcher != null)
+            {
+                Watcher.Watcher.Dispose();
+            }
+
             //配置监视文件
             if (logPoolConfig.GlobalConfig.AutoReload && !String.IsNullOrEmpty(configFile))
             {

@@ -33,6 +33,7 @@ namespace VelveTia.Logging.Config
         public bool IsStartDebugConsole { get; set; }
 
         public GlobalConfig(XmlNode node)
+            : this()
         {
             if (node != null)
             {
@@ -48,6 +49,9 @@ namespace VelveTia.Logging.Config
 
         public GlobalConfig()
         {
+            //默认输出日志，并自动重新加载
+            this.IsLog = true;
+            this.AutoReload = true;
         }
     }
 }

@@ -130,7 +130,7 @@ namespace VelveTia.Logging.Config
                 foreach (XmlNode item in nodeList)
                 {
                     key = "{" + XmlHelper.GetNodeAttr(item, "name").ToLower() + "}";
-                    this._VariablePool.Add(key, XmlHelper.GetNodeAttr(item, "value"));
+                    this._VariablePool[key] = XmlHelper.GetNodeAttr(item, "value");
                 }
                 InnerLogger.Info("初始化自定义变量成功 [VariableCount=" + this.VariablePool.Count + "]");
             }

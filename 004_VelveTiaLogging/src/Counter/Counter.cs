@@ -91,6 +91,7 @@ namespace VelveTia.Logging.Counter
             m_CollectPeriod = collectPeriod;
             
             thread_DealQueue = new Thread(DealQueue);
+            thread_DealQueue.IsBackground = true;
             thread_DealQueue.Start();
         }
 
@@ -146,7 +147,17 @@ namespace VelveTia.Logging.Counter
                     //消除时间漂移，但满足时间约束的数据并发送保存事件，并从统计计算器中清除掉该数据
                     if (m_CollectCountInfoPool[countInfo.Key].MustUpdateTime <= DateTime.Now)
                     {
-                        bool isSave = this.OnSaveCountInfo.Invoke(m_CollectCountInfoPool[countInfo.Key].Key, m_CollectCountInfoPool[countInfo.Key].Count);
+                        bool isSave;
+                        try
+                        {
+                            isSave = this.OnSaveCountInfo.Invoke(m_CollectCountInfoPool[countInfo.Key].Key, m_CollectCountInfoPool[countInfo.Key].Count);
+                        }
+                        catch (Exception ex)
+                        {
+                            //保存失败时保留数据，下次再保存
+                            InnerLogger.Warn("Counter保存统计数据发生异常 [Counter=" + Name + "] [Key=" + countInfo.Key + "] [EX=" + ex.ToString() + "]");
+                            isSave = false;
+                        }
                         if (isSave)
                         {
                             removeKeyList.Add(countInfo.Key);

@@ -20,6 +20,7 @@ namespace VelveTia.Logging.Counter
             //监听域的强行卸载事件
             AppDomain.CurrentDomain.DomainUnload += new EventHandler(CounterFactory.StrongHandDealCountInfo);
             thread_CollectCountInfo = new Thread(new ThreadStart(CounterFactory.ThreadCollectCountInfo));
+            thread_CollectCountInfo.IsBackground = true;
             thread_CollectCountInfo.Start();
         }
         /// <summary>

@@ -59,6 +59,7 @@ namespace VelveTia.Logging.Queue
         {
             m_Name = name;
             thread_DealQueue = new Thread(DealQueue);
+            thread_DealQueue.IsBackground = true;
             thread_DealQueue.Start();
         }
 

@@ -36,10 +36,10 @@ namespace VelveTia.Logging.Target
                 string newFile = LayoutParser.CompileLayout(this.FileName);//为了保证写入到新文件中，这里的获取新文件名必须每日生命周期内检验一次
                 if (newFile != this._UseFileName)
                 {
-                    //新文件名和当前的文件名不一致时，原消息写入使用的Writer进行缓存回收写入
+                    //新文件名和当前的文件名不一致时，关闭原消息写入使用的Writer（缓存由调用者写入新文件；StrongWriteCache也经过这里，不能再调用它）
                     if (this._TargetWriter != null)
                     {
-                        this.StrongWriteCache();
+                        this._TargetWriter.Close();
                     }
 
                     //并建立新文件的Writer，保证写入使用的文件名时实时的，而不是在创建文件类对象之前的文件名
@@ -147,7 +147,7 @@ namespace VelveTia.Logging.Target
             _UseFileName = LayoutParser.CompileLayout(this.FileName);
 
             string path = Path.GetDirectoryName(_UseFileName);
-            if (!Directory.Exists(path))
+            if (!string.IsNullOrEmpty(path) && !Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }

@@ -27,6 +27,7 @@ namespace VelveTia.Logging.Target
                         target = new FileTarget(xmlNode);
                         break;
                     case "mail":
+                    case "email":
                         target = new EMailTarget(xmlNode);
                         break;
                     case "eventlog":

@@ -129,6 +129,7 @@ namespace VelveTia.Logging.Target
             // Calling this more than once starts another worker on the same queue and replaces the
             // stored thread reference.
             thread_DealQueue = new Thread(DealQueue);
+            thread_DealQueue.IsBackground = true;
             thread_DealQueue.Start();
             InnerLogger.Info("TargetQueue[" + Name + "] ThreadID:" + thread_DealQueue.ManagedThreadId + " Start!");
         }
