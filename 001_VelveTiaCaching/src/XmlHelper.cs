@@ -16,7 +16,7 @@ namespace VelveTia.Caching
             {
                 if (attr.Name.ToLower() == attrName.ToLower())
                 {
-                    return attr.Value == null ? string.Empty : attr.Value.ToString();
+                    return attr.Value ?? string.Empty;
                 }
             }
             return string.Empty;

@@ -28,7 +28,7 @@ namespace VelveTia.Caching.Config
 		/// </summary>
 		/// <param name="configNode">XML Config对应的XmlNode</param>
 		public XmlCachingConfig(XmlNode configNode)
-			: this(configNode, string.Empty) //调用三形参构造函数构造configNode时默认将configFile设置为string.Empty
+			: this(configNode, string.Empty) //调用两形参构造函数构造configNode时默认将configFile设置为string.Empty
 		{
 
 		}
