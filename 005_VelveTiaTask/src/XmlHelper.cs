@@ -13,7 +13,7 @@ namespace VelveTia.Task
             {
                 if (xmlAttribute.Name.ToLower() == attrName.ToLower())
                 {
-                    return xmlAttribute.Value == null ? string.Empty : xmlAttribute.Value.ToString();
+                    return xmlAttribute.Value ?? string.Empty;
                 }
             }
             return string.Empty;

@@ -133,8 +133,7 @@ namespace VelveTia.Task.Config
                 {
                     TaskGlobal.Log.Warn("初始化TaskInfo警告:该Task无法正常运行 [VelveTia.Task.Config.ConfigManager.InitTaskInfo] [" + taskName + "] [Period值无效=" + period + "]");
                 }
-                LoopTask _tmp = new LoopTask(taskName, patch, isRun, period, dueTime, tmpBeginTime, tmpEndTime, className, methodName);
-                return _tmp;
+                return new LoopTask(taskName, patch, isRun, period, dueTime, tmpBeginTime, tmpEndTime, className, methodName);
             }
             catch (Exception ex)
             {
@@ -148,8 +147,6 @@ namespace VelveTia.Task.Config
         {
             try
             {
-                ITask _tmp = null;
-
                 bool isRun = (XmlHelper.GetNodeAttr(node, "IsRun").ToLower() == "true") ? true : false;
                 string timeExpress = XmlHelper.GetNodeAttr(node, "TimeExpress");
                 string className;
@@ -158,8 +155,7 @@ namespace VelveTia.Task.Config
                 string taskName = XmlHelper.GetNodeAttr(node, "TaskName");
                 string patch = XmlHelper.GetNodeAttr(node, "Patch");
 
-                _tmp = new CronTask(taskName, patch, isRun, timeExpress, className, methodName);
-                return _tmp;
+                return new CronTask(taskName, patch, isRun, timeExpress, className, methodName);
             }
             catch (Exception ex)
             {

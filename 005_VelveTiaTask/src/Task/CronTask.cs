@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
-using VelveTia.Task.Task;
-
 namespace VelveTia.Task.Task
 {
     public class CronTask : TaskBase, ITask
@@ -63,25 +61,25 @@ namespace VelveTia.Task.Task
 
         private List<int> ParseExpress(string express, ExpressType expressType)
         {
-            var min = 59; ;
+            var max = 59;
             var start = 0;
 
             switch (expressType)
             {
                 case ExpressType.Hour:
-                    min = 23;
+                    max = 23;
                     start = 0;
                     break;
                 case ExpressType.Day:
-                    min = 31;
+                    max = 31;
                     start = 1;
                     break;
                 case ExpressType.Month:
-                    min = 12;
+                    max = 12;
                     start = 1;
                     break;
                 case ExpressType.WeekDay:
-                    min = 7;
+                    max = 7;
                     start = 0;
                     break;
             }
@@ -96,7 +94,7 @@ namespace VelveTia.Task.Task
             var inputArray = new List<int>();
             if (express == "*")
             {
-                for (var i = start; i <= min; i = i + step)
+                for (var i = start; i <= max; i = i + step)
                 {
                     if (!inputArray.Contains(i))
                     {
@@ -106,16 +104,16 @@ namespace VelveTia.Task.Task
             }
             else
             {
-                var splitArry = express.Split(',');
-                for (var i = 0; i < splitArry.Length; i++)
+                var splitArray = express.Split(',');
+                for (var i = 0; i < splitArray.Length; i++)
                 {
-                    var s = splitArry[i];
+                    var s = splitArray[i];
                     if (s.Contains('-'))
                     {
                         var begin = int.Parse(s.Substring(0, s.IndexOf('-')));
                         var end = int.Parse(s.Replace(begin + "-", ""));
-                        if (end > min || end < start || begin < start || begin > min)
-                            throw new ApplicationException(expressType.ToString() + "字段设置值超出规定范围[" + start + "-" + min + "] [" + this.TimeExpress + "]");
+                        if (end > max || end < start || begin < start || begin > max)
+                            throw new ApplicationException(expressType.ToString() + "字段设置值超出规定范围[" + start + "-" + max + "] [" + this.TimeExpress + "]");
                         if (end >= begin)
                         {
                             for (var j = begin; j <= end; j = j + step)
@@ -128,7 +126,7 @@ namespace VelveTia.Task.Task
                         }
                         if (end < begin)
                         {
-                            for (var j = begin; j <= min; j = j + step)
+                            for (var j = begin; j <= max; j = j + step)
                             {
                                 if (!inputArray.Contains(j))
                                 {
@@ -146,7 +144,7 @@ namespace VelveTia.Task.Task
                     }
                     else
                     {
-                        inputArray.Add(int.Parse(splitArry[i]));
+                        inputArray.Add(int.Parse(splitArray[i]));
                     }
                 }
             }

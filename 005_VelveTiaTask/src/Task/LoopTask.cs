@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 
-using VelveTia.Task.Task;
-
 namespace VelveTia.Task.Task
 {
     public class LoopTask : TaskBase, ITask

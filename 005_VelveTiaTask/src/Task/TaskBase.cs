@@ -2,8 +2,6 @@ using System;
 using System.Threading;
 using System.Reflection;
 
-using VelveTia.Task;
-
 namespace VelveTia.Task.Task
 {
     public abstract class TaskBase
