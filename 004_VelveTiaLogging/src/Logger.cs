@@ -475,9 +475,9 @@ namespace VelveTia.Logging
                                 else
                                 {
                                     //发送对象
-                                    MSMQProxEntity msmqProxEtty = new MSMQProxEntity();
-                                    msmqProxEtty.SetMessage(obj, CustomerInfo);
-                                    msmqTarget.WriteObjectTo(msmqProxEtty);
+                                    MSMQProxEntity msmqProxEntity = new MSMQProxEntity();
+                                    msmqProxEntity.SetMessage(obj, CustomerInfo);
+                                    msmqTarget.WriteObjectTo(msmqProxEntity);
                                 }
                             }
                             catch (Exception ex)

@@ -21,7 +21,7 @@ namespace VelveTia.Logging
             {
                 if (attr.Name.ToLower() == attrName.ToLower())
                 {
-                    return attr.Value == null ? string.Empty : attr.Value.ToString();
+                    return attr.Value ?? string.Empty;
                 }
             }
             return string.Empty;

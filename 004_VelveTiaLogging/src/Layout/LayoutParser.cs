@@ -90,9 +90,9 @@ namespace VelveTia.Logging.Layout
                 str.Length = 0;
             }
             MergeLayout(lines);
-            LayoutRenderer looutRenderer = lines.Count > 0 ? lines[0] as LayoutRenderer : null;
-            text = looutRenderer.Text;
-            return looutRenderer;
+            LayoutRenderer layoutRenderer = lines.Count > 0 ? lines[0] as LayoutRenderer : null;
+            text = layoutRenderer.Text;
+            return layoutRenderer;
         }
 
         public static void MergeLayout(ArrayList list)
@@ -100,11 +100,11 @@ namespace VelveTia.Logging.Layout
             int index = 0;
             while (index + 1 < list.Count)
             {
-                LayoutRenderer sl0 = list[index] as LayoutRenderer;
-                LayoutRenderer sl1 = list[index + 1] as LayoutRenderer;
-                if (sl0 != null && sl1 != null)
+                LayoutRenderer current = list[index] as LayoutRenderer;
+                LayoutRenderer next = list[index + 1] as LayoutRenderer;
+                if (current != null && next != null)
                 {
-                    sl0.Text += sl1.Text;
+                    current.Text += next.Text;
                     list.RemoveAt(index + 1);
                 }
                 else

@@ -43,10 +43,10 @@ namespace VelveTia.Logging.Queue
 
                 InnerLogger.Warn("GetQueue '" + queueName + "', No have this Queue");
 
-                Queue ctter = new Queue(queueName);
-                ConfigManager.CurrentConfig.QueuePool.Add(key, ctter);
+                Queue queue = new Queue(queueName);
+                ConfigManager.CurrentConfig.QueuePool.Add(key, queue);
 
-                return ctter;
+                return queue;
             }
         }
 
