@@ -41,7 +41,7 @@ namespace VelveTia.FrameWork.Net
         public static bool CheckFtp(string ftpUri, string ftpUserName, string ftpPassword, out FtpStatusCode ftpStatus,out string errMsg)
         {
             //初始化信息
-            bool IsConnort = false;
+            bool isConnected = false;
             errMsg = "";
 
             //初始化FTP-当前目录
@@ -79,7 +79,7 @@ namespace VelveTia.FrameWork.Net
                 if (ftpStatus == FtpStatusCode.OpeningData || ftpStatus == FtpStatusCode.DataAlreadyOpen)
                 {
                     //则连接成功
-                    IsConnort = true;
+                    isConnected = true;
                 }
             }
             catch (Exception ex)
@@ -106,7 +106,7 @@ namespace VelveTia.FrameWork.Net
                     response = null;
                 }
             }
-            return IsConnort;
+            return isConnected;
         }
 
         /// <summary>

@@ -247,7 +247,7 @@ namespace VelveTia.FrameWork.Security
         /// </summary> 
         public void EncryptStream(Stream SInput, Stream SOutput)
         {
-            byte[] buffy = new byte[4096];
+            byte[] buffer = new byte[4096];
             long totalLength;
             long readTotalLength;
 
@@ -274,20 +274,20 @@ namespace VelveTia.FrameWork.Security
                 while (readTotalLength < totalLength)
                 {
                     //(int).Read/Write Method need a int parameter,but Stream.Length is a long number ! 
-                    if ((totalLength - readTotalLength) < (long)4096)
+                    if ((totalLength - readTotalLength) < 4096)
                     {
-                        length = SInput.Read(buffy, 0, (int)(totalLength - readTotalLength));
+                        length = SInput.Read(buffer, 0, (int)(totalLength - readTotalLength));
                     }
                     else
                     {
-                        length = SInput.Read(buffy, 0, 4096);
+                        length = SInput.Read(buffer, 0, 4096);
                     }
                     //只写入实际读到的字节，读不到时结束
                     if (length == 0)
                     {
                         break;
                     }
-                    encStream.Write(buffy, 0, length);
+                    encStream.Write(buffer, 0, length);
                     readTotalLength += length;
                 }
 
@@ -311,7 +311,7 @@ namespace VelveTia.FrameWork.Security
         /// </summary> 
         public void DecryptStream(Stream SInput, Stream SOutput)
         {
-            byte[] buffy = new byte[4096];
+            byte[] buffer = new byte[4096];
             long totalLength;
             long readTotalLength;
 
@@ -332,20 +332,20 @@ namespace VelveTia.FrameWork.Security
 
                 while (readTotalLength < totalLength)
                 {
-                    if ((totalLength - readTotalLength) < (long)4096)
+                    if ((totalLength - readTotalLength) < 4096)
                     {
-                        length = SInput.Read(buffy, 0, (int)(totalLength - readTotalLength));
+                        length = SInput.Read(buffer, 0, (int)(totalLength - readTotalLength));
                     }
                     else
                     {
-                        length = SInput.Read(buffy, 0, 4096);
+                        length = SInput.Read(buffer, 0, 4096);
                     }
                     //只写入实际读到的字节，读不到时结束
                     if (length == 0)
                     {
                         break;
                     }
-                    decStream.Write(buffy, 0, length);
+                    decStream.Write(buffer, 0, length);
                     readTotalLength += length;
                 }
 

@@ -55,14 +55,14 @@ namespace VelveTia.FrameWork.Web
         /// 获取值
         /// </summary>
         /// <param name="html"></param>
-        /// <param name="patten"></param>
+        /// <param name="pattern"></param>
         /// <param name="index"></param>
         /// <returns></returns>
-        public static string GetValue(string html,string patten,int index)
+        public static string GetValue(string html,string pattern,int index)
         {
             string returnValue = "";
-            patten = patten.Replace("{content}","([\\S\\s]*?)").Replace("{blank}","([\\s]*)");
-            Match oRegMatch = Regex.Match(html, patten, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            pattern = pattern.Replace("{content}","([\\S\\s]*?)").Replace("{blank}","([\\s]*)");
+            Match oRegMatch = Regex.Match(html, pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             if (oRegMatch.Groups.Count >= (index + 1))
             {
@@ -75,13 +75,13 @@ namespace VelveTia.FrameWork.Web
         /// 获取值集合
         /// </summary>
         /// <param name="html"></param>
-        /// <param name="patten"></param>
+        /// <param name="pattern"></param>
         /// <returns></returns>
-        public static List<string> GetValues(string html, string patten)
+        public static List<string> GetValues(string html, string pattern)
         {
             List<string> returnList = new List<string>();
-            patten = patten.Replace("{content}", "([\\S\\s]*?)").Replace("{blank}", "([\\s]*)");
-            Match oRegMatch = Regex.Match(html, patten, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            pattern = pattern.Replace("{content}", "([\\S\\s]*?)").Replace("{blank}", "([\\s]*)");
+            Match oRegMatch = Regex.Match(html, pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             if (oRegMatch.Groups.Count > 1)
             {
@@ -97,11 +97,11 @@ namespace VelveTia.FrameWork.Web
         /// 获取多值集合
         /// </summary>
         /// <returns></returns>
-        public static List<List<string>> GetMultiValues(string html, string patten)
+        public static List<List<string>> GetMultiValues(string html, string pattern)
         {
             List<List<string>> returnList = new List<List<string>>();
-            patten = patten.Replace("{content}", "([\\S\\s]*?)").Replace("{blank}", "([\\s]*)");
-            MatchCollection oRegMatchs = Regex.Matches(html, patten, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            pattern = pattern.Replace("{content}", "([\\S\\s]*?)").Replace("{blank}", "([\\s]*)");
+            MatchCollection oRegMatchs = Regex.Matches(html, pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             if (oRegMatchs.Count > 0)
             {
