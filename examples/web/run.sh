@@ -6,7 +6,7 @@ export MONO_IOMAP=all
 here=$(cd "$(dirname "$0")" && pwd)
 site=$(cd "${1:-$here}" && pwd)
 dotnet build "$here/../../VelveTia.FrameWork/VelveTia.FrameWork.csproj" -c Release -nologo -v q > /dev/null
-dotnet build "$here/../../004_VelveTiaLogging/VelveTia.Logging.csproj" -c Release -nologo -v q > /dev/null
+dotnet build "$here/../../VelveTia.Logging/VelveTia.Logging.csproj" -c Release -nologo -v q > /dev/null
 mkdir -p "$site/bin"
 cp "$here"/../../00[34]_*/bin/Release/net48/VelveTia.*.dll "$site/bin/"
 
