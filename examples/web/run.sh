@@ -8,7 +8,7 @@ site=$(cd "${1:-$here}" && pwd)
 dotnet build "$here/../../VelveTia.FrameWork/VelveTia.FrameWork.csproj" -c Release -nologo -v q > /dev/null
 dotnet build "$here/../../VelveTia.Logging/VelveTia.Logging.csproj" -c Release -nologo -v q > /dev/null
 mkdir -p "$site/bin"
-cp "$here"/../../00[34]_*/bin/Release/net48/VelveTia.*.dll "$site/bin/"
+cp "$here"/../../VelveTia.{FrameWork,Logging}/bin/Release/net48/VelveTia.*.dll "$site/bin/"
 
 [ -f /tmp/velvetia-fastcgi.pid ] && kill "$(cat /tmp/velvetia-fastcgi.pid)" 2> /dev/null && sleep 1 || true
 (cd "$site" && { nohup fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 > /tmp/velvetia-fastcgi.log 2>&1 & echo $! > /tmp/velvetia-fastcgi.pid; })
