@@ -96,16 +96,11 @@ namespace VelveTia.Logging.Target
         /// <returns></returns>
         internal TargetAction Dequeue()
         {
-            // A ThreadAbortException raised by Abort during WaitOne is caught without logging, and
-            // the runtime raises it again at the end of the catch, ending the worker. Any other
-            // failure is logged and null is returned.
+            // The caller has passed the semaphore; an empty queue, or any failure, gives null.
             try
             {
-                phore.WaitOne();
-                lock (_LockObj) { return Queue.Dequeue(); }
+                lock (_LockObj) { return Queue.Count > 0 ? Queue.Dequeue() : null; }
             }
-            catch (ThreadAbortException)
-            { }
             catch (Exception ex)
             {
                 InnerLogger.Error("TargetQueue队列Dequeue发生异常 [" + ex.Message + "]");
@@ -141,11 +136,12 @@ namespace VelveTia.Logging.Target
         {
             while (true)
             {
-                TargetAction ta = Dequeue();
-                // Holding the lock around each write makes StrongHandDealTargetQueue wait for a
-                // write in progress before it starts draining.
+                phore.WaitOne();
+                // Each item is taken and written under the lock, so StrongHandDealTargetQueue waits
+                // for a write in progress and then finds every item not yet written in the queue.
                 lock (LockDealWithQueue)
                 {
+                    TargetAction ta = Dequeue();
                     if (ta != null)
                     {
                         ITarget target = ta.Target;
@@ -171,25 +167,21 @@ namespace VelveTia.Logging.Target
         /// </summary>
         internal int StrongHandDealTargetQueue()
         {
-            try
-            {
-                // Aborting first keeps the worker from taking items during the drain; if the
-                // worker was never started, thread_DealQueue is null and the resulting
-                // NullReferenceException is swallowed.
-                thread_DealQueue.Abort();
-            }
-            catch (ThreadAbortException)
-            { }
-            catch
-            { }
-
             int queueCount = 0;
 
             lock (LockDealWithQueue)
             {
+                try
+                {
+                    // Aborted under the lock, the worker holds no item; if it was never started,
+                    // thread_DealQueue is null and the resulting NullReferenceException is swallowed.
+                    thread_DealQueue.Abort();
+                }
+                catch
+                { }
+
                 // The count is taken once. With 3 items queued, exactly 3 are dequeued and
-                // written, and each WaitOne passes at once because each Enqueue released one
-                // count; items added afterwards stay queued.
+                // written; items added afterwards stay queued.
                 queueCount = ClientCount;
                 if (ClientCount > 0)
                 {
