@@ -34,7 +34,7 @@ namespace VelveTia.FrameWork.Web
             {
                 // TryParse sets result to 0 when it fails, so the default has to be restored. For
                 // example, "12" gives 12, while "12a" or "99999999999" gives DefaultValue.
-                if (!Int32.TryParse(HttpContext.Current.Request.QueryString[ParamName].ToString(), out result))
+                if (!Int32.TryParse(HttpContext.Current.Request.QueryString[ParamName], out result))
                 {
                     result = DefaultValue;
                 }
@@ -53,7 +53,7 @@ namespace VelveTia.FrameWork.Web
             // parameter from an empty one.
             if (!String.IsNullOrEmpty(HttpContext.Current.Request.QueryString[ParamName]))
             {
-                return (HttpContext.Current.Request.QueryString[ParamName].ToString());
+                return HttpContext.Current.Request.QueryString[ParamName];
             }
             else
             {
@@ -74,7 +74,7 @@ namespace VelveTia.FrameWork.Web
             {
                 // Boolean.TryParse accepts only "true" or "false" in any letter case, so "1" or
                 // "yes" leaves result false; a failed parse also sets result to false.
-                Boolean.TryParse(HttpContext.Current.Request.QueryString[ParamName].ToString(), out result);
+                Boolean.TryParse(HttpContext.Current.Request.QueryString[ParamName], out result);
             }
 
             return result;

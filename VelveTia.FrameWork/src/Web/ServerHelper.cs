@@ -170,7 +170,7 @@ namespace VelveTia.FrameWork.Web
                 // The whole X-Forwarded-For list is returned unsplit, such as "A, B" for a client
                 // A relayed through proxy B. The method falls back to UserHostAddress when the
                 // header is absent or empty.
-                result = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
+                result = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
             }
 
             if (string.IsNullOrEmpty(result))
