@@ -46,7 +46,7 @@ namespace VelveTia.Logging.Config
         {
             XmlLogPoolConfig logPoolConfig = new XmlLogPoolConfig();
             //查找VelveTia.Logging节点标签指示的配置信息
-            XmlNode loggerNode = (XmlNode)ConfigurationManager.GetSection("VelveTia.Logging");
+            XmlNode loggerNode = (XmlNode)ConfigurationManager.GetSection(ConstHelper.RootNodeName);
             if (loggerNode != null)
             {
                 logPoolConfig = new XmlLogPoolConfig(loggerNode);
@@ -61,7 +61,7 @@ namespace VelveTia.Logging.Config
                 configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelveTia.Logging.config");
                 if (File.Exists(configFile))
                 {
-                    loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, "VelveTia.Logging");
+                    loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, ConstHelper.RootNodeName);
                     logPoolConfig = new XmlLogPoolConfig(loggerNode, configFile);
                 }
             }
@@ -77,7 +77,7 @@ namespace VelveTia.Logging.Config
                     configFile = Path.ChangeExtension(configFile, ".VelveTia.Logging");
                     if (File.Exists(configFile))
                     {
-                        loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, "VelveTia.Logging");
+                        loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, ConstHelper.RootNodeName);
                         logPoolConfig = new XmlLogPoolConfig(loggerNode, configFile);
                     }
                 }
@@ -89,7 +89,7 @@ namespace VelveTia.Logging.Config
                 configFile = EnvironmentHelper.GetSafeEnvironmentVariable("VELVETIA_LOG_GLOBAL_CONFIG_FILE");
                 if (!String.IsNullOrEmpty(configFile) && File.Exists(configFile))
                 {
-                    loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, "VelveTia.Logging");
+                    loggerNode = XmlHelper.GetXmlNodeFromFile(configFile, ConstHelper.RootNodeName);
                     logPoolConfig = new XmlLogPoolConfig(loggerNode, configFile);
                 }
             }
