@@ -247,7 +247,7 @@ namespace VelveTia.Logging
         {
             if (this.IsTraceEnabled)
             {
-                WriteLog(obj, customerInfo, this.LoggerLevelList["Trace"]);
+                WriteLog(obj, customerInfo, this.LoggerLevelList[LogLevel.Trace]);
             }
         }
 
@@ -284,7 +284,7 @@ namespace VelveTia.Logging
         {
             if (this.IsDebugEnabled)
             {
-                WriteLog(obj, customerInfo, this.LoggerLevelList["Debug"]);
+                WriteLog(obj, customerInfo, this.LoggerLevelList[LogLevel.Debug]);
             }
         }
 
@@ -321,7 +321,7 @@ namespace VelveTia.Logging
         {
             if (this.IsInfoEnabled)
             {
-                WriteLog(obj, CustomerInfo, this.LoggerLevelList["Info"]);
+                WriteLog(obj, CustomerInfo, this.LoggerLevelList[LogLevel.Info]);
             }
         }
 
@@ -358,7 +358,7 @@ namespace VelveTia.Logging
         {
             if (this.IsWarnEnabled)
             {
-                WriteLog(obj, customerInfo, this.LoggerLevelList["Warn"]);
+                WriteLog(obj, customerInfo, this.LoggerLevelList[LogLevel.Warn]);
             }
         }
 
@@ -395,7 +395,7 @@ namespace VelveTia.Logging
         {
             if (this.IsErrorEnabled)
             {
-                WriteLog(obj, customerInfo, this.LoggerLevelList["Error"]);
+                WriteLog(obj, customerInfo, this.LoggerLevelList[LogLevel.Error]);
             }
         }
 
@@ -432,7 +432,7 @@ namespace VelveTia.Logging
         {
             if (this.IsFatalEnabled)
             {
-                WriteLog(obj, CustomerInfo, this.LoggerLevelList["Fatal"]);
+                WriteLog(obj, CustomerInfo, this.LoggerLevelList[LogLevel.Fatal]);
             }
         }
 

@@ -97,11 +97,11 @@ namespace VelveTia.Logging
                 return;
             }
 
-            if (action.Target.TargetType == "File")
+            if (action.Target.TargetType == TargetConst.File)
             {
                 TargetQueue_File.Enqueue(action);
             }
-            else if (action.Target.TargetType == "EMail")
+            else if (action.Target.TargetType == TargetConst.EMail)
             {
                 TargetQueue_EMail.Enqueue(action);
             }

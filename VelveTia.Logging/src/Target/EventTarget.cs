@@ -72,7 +72,7 @@ namespace VelveTia.Logging.Target
             string limitLogSize, string limitLogCount, string limitLogTimeTick,
             string logName, string machineName, string source)
         {
-            InitBaseProperty(name, isLog, isAsyn, "EventLog", layout, "",
+            InitBaseProperty(name, isLog, isAsyn, TargetConst.EventLog, layout, "",
                 limitLogSize, limitLogCount, limitLogTimeTick);
             _LogName = logName;//为空时则写到Application
             _MachineName = machineName;

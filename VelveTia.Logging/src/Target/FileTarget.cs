@@ -133,7 +133,7 @@ namespace VelveTia.Logging.Target
         public FileTarget(string name, string isLog, string isAsyn, string layout, string encode, string limitLogSize, string limitLogCount, string limitLogTimeTick,
              string fileName, string fileMaxSize)
         {
-            this.InitBaseProperty(name, isLog, isAsyn, "File", layout, encode, limitLogSize, limitLogCount, limitLogTimeTick);
+            this.InitBaseProperty(name, isLog, isAsyn, TargetConst.File, layout, encode, limitLogSize, limitLogCount, limitLogTimeTick);
  
             this._FileName = (String.IsNullOrEmpty(fileName)) ? "FileLog.txt" : fileName;
             this._FileMaxSize = (String.IsNullOrEmpty(fileMaxSize)) ? 0 : Int64.Parse(fileMaxSize);

@@ -33,5 +33,5 @@ namespace VelveTia.Logging.Target
         /// Udp写入目标
         /// </summary>
         public const string Udp = "Udp";
-}
+    }
 }

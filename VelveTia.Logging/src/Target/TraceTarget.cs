@@ -32,7 +32,7 @@ namespace VelveTia.Logging.Target
         /// </summary>
         public TraceTarget(string name, string isLog,string isAsyn,string layout,string encode, string limitLogSize, string limitLogCount, string limitLogTimeTick, string autoFlush)
         {
-            InitBaseProperty(name, isLog, isAsyn, "Trace", layout, encode, limitLogSize, limitLogCount, limitLogTimeTick);
+            InitBaseProperty(name, isLog, isAsyn, TargetConst.Trace, layout, encode, limitLogSize, limitLogCount, limitLogTimeTick);
             Trace.AutoFlush = (autoFlush.ToLower() == "false" ? false : true);
         }
 
