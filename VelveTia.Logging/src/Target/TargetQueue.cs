@@ -1,7 +1,7 @@
 /*
  * Decouples log writes from callers for one target. Enqueue stores a TargetAction and releases one
- * semaphore count, and a dedicated thread started by LoopDealTargetQueue loops forever, blocking
- * in Dequeue and passing each action to its target's WriteTo. On domain unload,
+ * semaphore count, and a dedicated thread started by LoopDealTargetQueue loops forever, waiting
+ * on the semaphore, then taking each action and passing it to its target's WriteTo. On domain unload,
  * StrongHandDealTargetQueue aborts that thread and writes whatever is still queued on the calling
  * thread. All writes, from the loop or the drain, run under the static LockDealWithQueue, so only
  * one write at a time happens across every TargetQueue in the process.
